@@ -156,6 +156,91 @@ public enum SocialManagerMode
     Wait_For_Screenshot
 }
 
+public enum SocialManagerStates
+{
+    Idle,
+    Waiting_For_Screenshot,
+    Sharing,
+    Done
+}
+
+public enum Leaderboards
+{
+    Best_Score
+}
+
+public enum LeaderboardPlayerScopes
+{
+    Global,
+    Friends
+}
+
+public enum ScoreLoadStates
+{
+    None,
+    Loading,
+    Loaded,
+    Failed
+}
+
+public enum ScorePostStates
+{
+    None,
+    Posting,
+    Posted,
+    Failed
+}
+
+public enum PageTypes
+{
+    GamePage
+}
+
+public enum DialogAnimations
+{
+    GrowShrinkAlpha,
+    SlideUp
+}
+
+public enum FSpacerType
+{
+    Horizontal,
+    Vertical
+}
+
+public enum EaseMethods
+{
+    easeMethodLinear,
+    easeMethodFixed,
+    easeMethodInQuad,
+    easeMethodOutQuad,
+    easeMethodInOutQuad,
+    easeMethodInCubic,
+    easeMethodOutCubic,
+    easeMethodInOutCubic,
+    easeMethodInQuart,
+    easeMethodOutQuart,
+    easeMethodInOutQuart,
+    easeMethodInQuint,
+    easeMethodOutQuint,
+    easeMethodInOutQuint,
+    easeMethodInSine,
+    easeMethodOutSine,
+    easeMethodInOutSine,
+    easeMethodInExpo,
+    easeMethodOutExpo,
+    easeMethodInOutExpo,
+    easeMethodInCirc,
+    easeMethodOutCirc,
+    easeMethodInOutCirc,
+    easeMethodInElastic,
+    easeMethodOutElastic,
+    easeMethodInBack,
+    easeMethodOutBack,
+    easeMethodInOutBack,
+    easeMethodOutBounce
+}
+
 public static class GameVersion
 {
     /// <summary>
@@ -163,4 +248,41 @@ public static class GameVersion
     /// rebuilt after a change.
     /// </summary>
     public const string version = "1.0";
+}
+
+public enum FloaterStates
+{
+    Appearing,
+    Floating,
+    Done
+}
+
+public enum ParticleTypes
+{
+    /// <summary>
+    /// Emits emissionRate particles a second for duration seconds (a negative duration never ends).
+    /// </summary>
+    Continuous,
+    /// <summary>
+    /// Emits maxParticles at once.
+    /// </summary>
+    Burst
+}
+
+public enum EmitterSpawnTypes
+{
+    Point,
+    Circle
+}
+
+public enum ColorTypes
+{
+    RGB,
+    HSL
+}
+
+public enum RotationTypes
+{
+    Linear,
+    Circular
 }

@@ -2,11 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using GameBasics;
 
-public enum DialogUnlockStates {
-    Idle, 
-    Swinging,
-    Landed
-}
+// DialogUnlockStates is declared once, beside the other enums in AchievementsStatic.cs.
 
 /// <summary>
 /// Celebration dialog: picks a random prize character, unlocks it, makes it active, then plays an

@@ -326,9 +326,9 @@ public class FSpacer : FContainer
 
     public void UpdatePositions ()
     {
-        // A row sets only x on its children and a column only y. The other axis keeps the
-        // children's current positions, which decide the bounds on that axis.
-        if (_type == FSpacerType.Row)
+        // A row (Horizontal) sets only x on its children and a column only y. The other axis keeps
+        // the children's current positions, which decide the bounds on that axis.
+        if (_type == FSpacerType.Horizontal)
         {
             float totalWidth = CalculateTotalWidth ();
             float bottom = CalculateBottom ();

@@ -143,9 +143,8 @@ public class Game : FContainer
 		_platformLayer.AddChild(platform);
 
 		Platform platform2 = _platforms.GetObject();
-		// This sets the id on the first platform, not platform2, so the starting platform ends
-		// with id 0 and platform2 keeps whatever id it had from the pool.
-		platform.platformId = 0;
+		// The left ledge gets id 0; the start platform keeps its id 1.
+		platform2.platformId = 0;
 		platform2.Reset(widthInTopElements, false);
 		// Places platform2 directly to the left of the start platform, edge to edge, so the two
 		// read as one ledge.
@@ -386,8 +385,8 @@ public class Game : FContainer
 		float height = NMRandom.Range(Mathf.Max(-_nrOfPlatformsCreated*13, -140 - topAmount*10), -10);
 		
 		float ow = _lastPlatform.width;
-		// nw is a count of tops, not a width, while ow is a width, so dist2 mixes units.
-		float nw = topAmount;
+		// ow and nw are both widths, so dist2 is the gap between the two platforms' edges.
+		float nw = newWidth;
 		float ld = dist;
 		float ow2 = ow*0.5f;
 		float nw2 = nw*0.5f;
@@ -402,7 +401,7 @@ public class Game : FContainer
 			height = NMRandom.Range(Mathf.Max(-_nrOfPlatformsCreated*13, -150), -10);
 			
 			ow = _lastPlatform.width;
-			nw = topAmount;
+			nw = newWidth;
 			ld = dist;
 			ow2 = ow*0.5f;
 			nw2 = nw*0.5f;

@@ -373,7 +373,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
 
         // An available gift replaces the video button only if this gift has not been offered yet.
         // With no video button it always wins. It also needs at least one scored record.
-        if (FreeGiftManager.instance.state == FreeGiftManager.States.Gift_Available && Stats.instance.scoreRecord > 0)
+        if (FreeGiftManager.instance.state == FreeGiftStates.ReadyForOpening && Stats.instance.scoreRecord > 0)
         {
             if (extraButtonType == GameOverExtraButtons.WatchVideo)
             {

@@ -297,8 +297,8 @@ public class ScoresAndAchievementsManager
 		// if there are scores in this category
 		if (scores.Count > 0)
 		{
-			// get index to retrieve
-			int index = rank - scores[0].rank + 1;
+			// get index to retrieve: the first entry holds scores[0].rank
+			int index = rank - scores[0].rank;
 			
 			// if it's a valid index
 			if (index >= 0 && index < scores.Count)

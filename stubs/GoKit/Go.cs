@@ -1,0 +1,429 @@
+// Stand-in for the GoKit tween library: Go.to(target, duration, TweenConfig) moves named float
+// properties or fields of the target (found by reflection) from their values when the tween's delay
+// has passed to the end values, along an ease, and lands exactly on the end values. Go is a
+// MonoBehaviour on its own GameObject, made on first use; the engine updates it each frame.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace GoKit
+{
+	// The scripts name the namespace; the tween types themselves are global, as the callers use
+	// them.
+	internal static class GoKitNamespace
+	{
+	}
+}
+
+public enum EaseType
+{
+	Linear,
+	SineIn,
+	SineOut,
+	SineInOut,
+	QuadIn,
+	QuadOut,
+	QuadInOut,
+	CubicIn,
+	CubicOut,
+	CubicInOut,
+	QuartIn,
+	QuartOut,
+	QuartInOut,
+	QuintIn,
+	QuintOut,
+	QuintInOut,
+	ExpoIn,
+	ExpoOut,
+	ExpoInOut,
+	CircIn,
+	CircOut,
+	CircInOut,
+	ElasticIn,
+	ElasticOut,
+	ElasticInOut,
+	BackIn,
+	BackOut,
+	BackInOut,
+	BounceIn,
+	BounceOut,
+	BounceInOut
+}
+
+public class Go : MonoBehaviour
+{
+	private static Go _instance;
+
+	private List<GoTween> _tweens = new List<GoTween>();
+
+	private static Go instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				_instance = new GameObject("Go").AddComponent<Go>();
+
+				EngineHost.Resetting -= HandleResetting;
+				EngineHost.Resetting += HandleResetting;
+			}
+
+			return _instance;
+		}
+	}
+
+	private static void HandleResetting()
+	{
+		_instance = null;
+		EngineHost.Resetting -= HandleResetting;
+	}
+
+	public static GoTween to(object target, float duration, TweenConfig config)
+	{
+		GoTween tween = new GoTween(target, duration, config);
+		instance._tweens.Add(tween);
+		return tween;
+	}
+
+	private void Update()
+	{
+		if (_tweens.Count == 0)
+		{
+			return;
+		}
+
+		float deltaTime = Time.deltaTime;
+		List<GoTween> tweens = new List<GoTween>(_tweens);
+
+		for (int i = 0; i < tweens.Count; i++)
+		{
+			if (tweens[i].Update(deltaTime))
+			{
+				_tweens.Remove(tweens[i]);
+			}
+		}
+	}
+}
+
+public class TweenConfig
+{
+	internal class FloatProperty
+	{
+		public string propertyName;
+		public float endValue;
+		public bool isRelative;
+	}
+
+	internal List<FloatProperty> properties = new List<FloatProperty>();
+	internal float delay;
+	internal EaseType easeType = EaseType.Linear;
+	internal Action<GoTween> onCompleteHandler;
+
+	public TweenConfig setDelay(float seconds)
+	{
+		delay = seconds;
+		return this;
+	}
+
+	/// <summary>
+	/// A relative end value is added to the property's value at the tween's start.
+	/// </summary>
+	public TweenConfig floatProp(string propertyName, float endValue, bool isRelative = false)
+	{
+		FloatProperty property = new FloatProperty();
+		property.propertyName = propertyName;
+		property.endValue = endValue;
+		property.isRelative = isRelative;
+		properties.Add(property);
+		return this;
+	}
+
+	public TweenConfig setEaseType(EaseType newEaseType)
+	{
+		easeType = newEaseType;
+		return this;
+	}
+
+	/// <summary>
+	/// Handlers run in the order they were given, once the end values are set.
+	/// </summary>
+	public TweenConfig onComplete(Action<GoTween> onComplete)
+	{
+		onCompleteHandler += onComplete;
+		return this;
+	}
+}
+
+public class GoTween
+{
+	private class PropertyTween
+	{
+		public Func<float> getter;
+		public Action<float> setter;
+		public float startValue;
+		public float endValue;
+		public bool isRelative;
+		public float configValue;
+	}
+
+	private object _target;
+	private float _duration;
+	private TweenConfig _config;
+	private List<PropertyTween> _propertyTweens = new List<PropertyTween>();
+	private float _elapsed;
+	private bool _isStarted;
+	private bool _isComplete;
+
+	public GoTween(object target, float duration, TweenConfig config)
+	{
+		_target = target;
+		_duration = duration;
+		_config = config;
+
+		for (int i = 0; i < config.properties.Count; i++)
+		{
+			TweenConfig.FloatProperty property = config.properties[i];
+			PropertyTween propertyTween = new PropertyTween();
+			BindProperty(target, property.propertyName, propertyTween);
+			propertyTween.configValue = property.endValue;
+			propertyTween.isRelative = property.isRelative;
+			_propertyTweens.Add(propertyTween);
+		}
+	}
+
+	/// <summary>
+	/// The most derived public float property (readable and writable) or field of that name, so a
+	/// subclass's 'new' member wins over the one it hides.
+	/// </summary>
+	private static void BindProperty(object target, string propertyName, PropertyTween propertyTween)
+	{
+		BindingFlags flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+
+		for (Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			PropertyInfo propertyInfo = type.GetProperty(propertyName, flags);
+
+			if (propertyInfo != null && propertyInfo.PropertyType == typeof(float) && propertyInfo.CanRead && propertyInfo.CanWrite && propertyInfo.GetIndexParameters().Length == 0)
+			{
+				propertyTween.getter = () => (float)propertyInfo.GetValue(target, null);
+				propertyTween.setter = (float value) => propertyInfo.SetValue(target, value, null);
+				return;
+			}
+
+			FieldInfo fieldInfo = type.GetField(propertyName, flags);
+
+			if (fieldInfo != null && fieldInfo.FieldType == typeof(float))
+			{
+				propertyTween.getter = () => (float)fieldInfo.GetValue(target);
+				propertyTween.setter = (float value) => fieldInfo.SetValue(target, value);
+				return;
+			}
+		}
+
+		throw new ArgumentException("GoTween: " + target.GetType().Name + " has no public float property or field named '" + propertyName + "'");
+	}
+
+	public object target
+	{
+		get { return _target; }
+	}
+
+	public float duration
+	{
+		get { return _duration; }
+	}
+
+	public bool isComplete
+	{
+		get { return _isComplete; }
+	}
+
+	/// <summary>
+	/// Advances the tween; returns true once it is complete.
+	/// </summary>
+	internal bool Update(float deltaTime)
+	{
+		if (_isComplete)
+		{
+			return true;
+		}
+
+		_elapsed += deltaTime;
+
+		if (_elapsed < _config.delay)
+		{
+			return false;
+		}
+
+		if (!_isStarted)
+		{
+			_isStarted = true;
+
+			for (int i = 0; i < _propertyTweens.Count; i++)
+			{
+				PropertyTween propertyTween = _propertyTweens[i];
+				propertyTween.startValue = propertyTween.getter();
+				propertyTween.endValue = propertyTween.isRelative ? propertyTween.startValue + propertyTween.configValue : propertyTween.configValue;
+			}
+		}
+
+		float runTime = _elapsed - _config.delay;
+
+		if (_duration <= 0 || runTime >= _duration)
+		{
+			for (int i = 0; i < _propertyTweens.Count; i++)
+			{
+				_propertyTweens[i].setter(_propertyTweens[i].endValue);
+			}
+
+			_isComplete = true;
+
+			if (_config.onCompleteHandler != null)
+			{
+				_config.onCompleteHandler(this);
+			}
+
+			return true;
+		}
+
+		float eased = GoEasing.Ease(_config.easeType, runTime / _duration);
+
+		for (int i = 0; i < _propertyTweens.Count; i++)
+		{
+			PropertyTween propertyTween = _propertyTweens[i];
+			propertyTween.setter(propertyTween.startValue + (propertyTween.endValue - propertyTween.startValue) * eased);
+		}
+
+		return false;
+	}
+}
+
+/// <summary>
+/// The eases as functions of the time fraction t (0..1) giving the value fraction (0 at 0, 1 at 1).
+/// </summary>
+public static class GoEasing
+{
+	private const float BACK = 1.70158f;
+	private const float PI = (float)Math.PI;
+
+	public static float Ease(EaseType easeType, float t)
+	{
+		switch (easeType)
+		{
+			case EaseType.SineIn: return 1 - Cos(t * PI / 2);
+			case EaseType.SineOut: return Sin(t * PI / 2);
+			case EaseType.SineInOut: return -(Cos(PI * t) - 1) / 2;
+			case EaseType.QuadIn: return PowerIn(t, 2);
+			case EaseType.QuadOut: return PowerOut(t, 2);
+			case EaseType.QuadInOut: return PowerInOut(t, 2);
+			case EaseType.CubicIn: return PowerIn(t, 3);
+			case EaseType.CubicOut: return PowerOut(t, 3);
+			case EaseType.CubicInOut: return PowerInOut(t, 3);
+			case EaseType.QuartIn: return PowerIn(t, 4);
+			case EaseType.QuartOut: return PowerOut(t, 4);
+			case EaseType.QuartInOut: return PowerInOut(t, 4);
+			case EaseType.QuintIn: return PowerIn(t, 5);
+			case EaseType.QuintOut: return PowerOut(t, 5);
+			case EaseType.QuintInOut: return PowerInOut(t, 5);
+			case EaseType.ExpoIn: return t <= 0 ? 0 : Pow(2, 10 * t - 10);
+			case EaseType.ExpoOut: return t >= 1 ? 1 : 1 - Pow(2, -10 * t);
+			case EaseType.ExpoInOut:
+				if (t <= 0) return 0;
+				if (t >= 1) return 1;
+				return t < 0.5f ? Pow(2, 20 * t - 10) / 2 : (2 - Pow(2, -20 * t + 10)) / 2;
+			case EaseType.CircIn: return 1 - Sqrt(1 - t * t);
+			case EaseType.CircOut: return Sqrt(1 - (t - 1) * (t - 1));
+			case EaseType.CircInOut:
+				return t < 0.5f ? (1 - Sqrt(1 - 4 * t * t)) / 2 : (Sqrt(1 - (-2 * t + 2) * (-2 * t + 2)) + 1) / 2;
+			case EaseType.ElasticIn:
+				if (t <= 0) return 0;
+				if (t >= 1) return 1;
+				return -Pow(2, 10 * t - 10) * Sin((10 * t - 10.75f) * (2 * PI / 3));
+			case EaseType.ElasticOut:
+				if (t <= 0) return 0;
+				if (t >= 1) return 1;
+				return Pow(2, -10 * t) * Sin((10 * t - 0.75f) * (2 * PI / 3)) + 1;
+			case EaseType.ElasticInOut:
+				if (t <= 0) return 0;
+				if (t >= 1) return 1;
+				return t < 0.5f
+					? -(Pow(2, 20 * t - 10) * Sin((20 * t - 11.125f) * (2 * PI / 4.5f))) / 2
+					: (Pow(2, -20 * t + 10) * Sin((20 * t - 11.125f) * (2 * PI / 4.5f))) / 2 + 1;
+			case EaseType.BackIn: return (BACK + 1) * t * t * t - BACK * t * t;
+			case EaseType.BackOut: return 1 + (BACK + 1) * Pow(t - 1, 3) + BACK * Pow(t - 1, 2);
+			case EaseType.BackInOut:
+			{
+				float s = BACK * 1.525f;
+				return t < 0.5f
+					? (Pow(2 * t, 2) * ((s + 1) * 2 * t - s)) / 2
+					: (Pow(2 * t - 2, 2) * ((s + 1) * (t * 2 - 2) + s) + 2) / 2;
+			}
+			case EaseType.BounceIn: return 1 - BounceOut(1 - t);
+			case EaseType.BounceOut: return BounceOut(t);
+			case EaseType.BounceInOut: return t < 0.5f ? (1 - BounceOut(1 - 2 * t)) / 2 : (1 + BounceOut(2 * t - 1)) / 2;
+			default: return t;
+		}
+	}
+
+	private static float PowerIn(float t, int power)
+	{
+		return Pow(t, power);
+	}
+
+	private static float PowerOut(float t, int power)
+	{
+		return 1 - Pow(1 - t, power);
+	}
+
+	private static float PowerInOut(float t, int power)
+	{
+		return t < 0.5f ? Pow(2, power - 1) * Pow(t, power) : 1 - Pow(-2 * t + 2, power) / 2;
+	}
+
+	private static float BounceOut(float t)
+	{
+		const float n = 7.5625f;
+		const float d = 2.75f;
+
+		if (t < 1 / d)
+		{
+			return n * t * t;
+		}
+
+		if (t < 2 / d)
+		{
+			t -= 1.5f / d;
+			return n * t * t + 0.75f;
+		}
+
+		if (t < 2.5f / d)
+		{
+			t -= 2.25f / d;
+			return n * t * t + 0.9375f;
+		}
+
+		t -= 2.625f / d;
+		return n * t * t + 0.984375f;
+	}
+
+	private static float Sin(float value)
+	{
+		return (float)Math.Sin(value);
+	}
+
+	private static float Cos(float value)
+	{
+		return (float)Math.Cos(value);
+	}
+
+	private static float Sqrt(float value)
+	{
+		return (float)Math.Sqrt(Math.Max(0, value));
+	}
+
+	private static float Pow(float value, float power)
+	{
+		return (float)Math.Pow(value, power);
+	}
+}

@@ -1,0 +1,75 @@
+// Stand-in for the Unity engine's UnityEngine.Mathf: float math over System.Math.
+using System;
+
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Deg2Rad = (float)(Math.PI / 180.0);
+		public const float Rad2Deg = (float)(180.0 / Math.PI);
+
+		public static float Sin(float f) { return (float)Math.Sin(f); }
+		public static float Cos(float f) { return (float)Math.Cos(f); }
+		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+		public static float Exp(float power) { return (float)Math.Exp(power); }
+
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static int Abs(int value) { return Math.Abs(value); }
+
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
+
+		public static float Clamp(float value, float min, float max)
+		{
+			if(value < min)
+			{
+				return min;
+			}
+			if(value > max)
+			{
+				return max;
+			}
+			return value;
+		}
+
+		public static int Clamp(int value, int min, int max)
+		{
+			if(value < min)
+			{
+				return min;
+			}
+			if(value > max)
+			{
+				return max;
+			}
+			return value;
+		}
+
+		public static float Clamp01(float value)
+		{
+			return Clamp(value, 0f, 1f);
+		}
+
+		/// <summary>a + (b - a) * t with t clamped to 0..1.</summary>
+		public static float Lerp(float a, float b, float t)
+		{
+			return a + (b - a) * Clamp01(t);
+		}
+
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+		// Rounds halves to the even number, as System.Math.Round does.
+		public static int RoundToInt(float f) { return (int)Math.Round(f); }
+
+		/// <summary>1 for zero and positive values, -1 for negative ones.</summary>
+		public static float Sign(float f)
+		{
+			return f >= 0f ? 1f : -1f;
+		}
+	}
+}
