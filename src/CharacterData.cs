@@ -146,19 +146,14 @@ public class CharacterData
 		return count;
 	}
 
+	/// <summary>
+	/// The characters the player can own in the index space: the start character and the diamond
+	/// characters. It counts the same characters as CountUnlockedCharacters, so PageGame's
+	/// CountUnlockedCharacters() &lt; CountUnlockableCharacters() means some are still locked.
+	/// </summary>
 	public int CountUnlockableCharacters()
 	{
-		int count = 0;
-
-		foreach (CharInfo charInfo in _characters)
-		{
-			if (charInfo.unlockable)
-			{
-				count++;
-			}
-		}
-
-		return count;
+		return _characters.Count;
 	}
 
 	public int CountCharactersLeftToUnlock()

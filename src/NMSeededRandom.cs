@@ -57,10 +57,10 @@ public class NMSeededRandom
 	
 	public float Neg()      
 	{
-		return (NMRandom.Range(-1f, 1f));
+		return (Range(-1f, 1f));
 	}
 	public float PlusMin() 
 	{ 
-		return (NMRandom.Range(-1f, 1f) < 0f ? -1 : 1);        
+		return (Range(-1f, 1f) < 0f ? -1 : 1);        
 	}
 }

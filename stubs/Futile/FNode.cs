@@ -47,11 +47,6 @@ public class FNode
 		set { _y = value; }
 	}
 
-	public Vector2 GetPosition()
-	{
-		return new Vector2(_x, _y);
-	}
-
 	public float scaleX
 	{
 		get { return _scaleX; }
