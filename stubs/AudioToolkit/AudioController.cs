@@ -117,17 +117,6 @@ public static class AudioController
 		UnpauseMusic(fadeIn);
 	}
 
-	public static bool IsMusicPaused()
-	{
-		return _musicPlaying && _musicPaused;
-	}
-
-	/// <summary>Only music lasts here: true for the music that plays and is not paused.</summary>
-	public static bool IsPlaying(string audioID)
-	{
-		return _musicPlaying && !_musicPaused && audioID == _musicId;
-	}
-
 	public static void SetCategoryVolume(string category, float volume)
 	{
 		_categoryVolumes[category] = volume;

@@ -371,11 +371,6 @@ public class FAtlasManager
 		throw new KeyNotFoundException("Couldn't find the atlas element named '" + elementName + "'");
 	}
 
-	public bool DoesContainElementWithName(string elementName)
-	{
-		return elementName != null && _elementsByName.ContainsKey(elementName);
-	}
-
 	/// <summary>
 	/// The font loaded under that name, or null.
 	/// </summary>

@@ -20,7 +20,6 @@ public class FButton : FContainer, FSingleTouchableInterface
 	protected bool _hasCustomHitRect;
 	protected Rect _hitRect;
 
-	protected bool _isEnabled = true;
 	protected bool _isTouchDown;
 
 	public event Action<FButton> SignalPress;
@@ -68,21 +67,6 @@ public class FButton : FContainer, FSingleTouchableInterface
 		{
 			_hitRect = value;
 			_hasCustomHitRect = true;
-		}
-	}
-
-	public bool isEnabled
-	{
-		get { return _isEnabled; }
-		set
-		{
-			_isEnabled = value;
-
-			if (!_isEnabled && _isTouchDown)
-			{
-				_isTouchDown = false;
-				ShowUp();
-			}
 		}
 	}
 
@@ -149,7 +133,7 @@ public class FButton : FContainer, FSingleTouchableInterface
 
 	public virtual bool HandleSingleTouchBegan(FTouch touch)
 	{
-		if (!_isEnabled || !IsTouchInside(touch))
+		if (!IsTouchInside(touch))
 		{
 			return false;
 		}
@@ -185,7 +169,7 @@ public class FButton : FContainer, FSingleTouchableInterface
 		_isTouchDown = false;
 		ShowUp();
 
-		if (_isEnabled && IsTouchInside(touch) && SignalRelease != null)
+		if (IsTouchInside(touch) && SignalRelease != null)
 		{
 			SignalRelease(this);
 		}

@@ -104,12 +104,6 @@ public class FContainer : FNode
 		_childNodes.Insert(_childNodes.IndexOf(otherNode), node);
 	}
 
-	internal void MoveChildInFront(FNode node, FNode otherNode)
-	{
-		_childNodes.Remove(node);
-		_childNodes.Insert(_childNodes.IndexOf(otherNode) + 1, node);
-	}
-
 	public override void HandleAddedToStage()
 	{
 		base.HandleAddedToStage();

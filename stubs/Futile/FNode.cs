@@ -157,14 +157,6 @@ public class FNode
 		}
 	}
 
-	public void MoveInFrontOfOtherNode(FNode otherNode)
-	{
-		if (_container != null && otherNode != this && otherNode.container == _container)
-		{
-			_container.MoveChildInFront(this, otherNode);
-		}
-	}
-
 	/// <summary>
 	/// Called when the node (or a container above it) joins a stage.
 	/// </summary>
@@ -330,15 +322,6 @@ public class FNode
 	public Vector2 GlobalToLocal(Vector2 globalVector)
 	{
 		return GetScreenMatrix().GetInverse().GetNewTransformedVector(globalVector);
-	}
-
-	/// <summary>
-	/// From screen pixels (origin at the bottom left) to the node's space.
-	/// </summary>
-	public Vector2 ScreenToLocal(Vector2 screenVector)
-	{
-		Vector2 global = new Vector2(screenVector.x * Futile.resourceScaleInverse - Futile.screen.halfWidth, screenVector.y * Futile.resourceScaleInverse - Futile.screen.halfHeight);
-		return GlobalToLocal(global);
 	}
 
 	/// <summary>

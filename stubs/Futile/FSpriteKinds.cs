@@ -141,8 +141,6 @@ public class FWipeSprite : FSprite
 {
 	private float _wipeLeftAmount = 1.0f;
 	private float _wipeRightAmount = 1.0f;
-	private float _wipeTopAmount = 1.0f;
-	private float _wipeBottomAmount = 1.0f;
 
 	private Vector2[] _uvVertices = new Vector2[4];
 
@@ -152,7 +150,7 @@ public class FWipeSprite : FSprite
 
 	/// <summary>
 	/// The visible part is wipeLeftAmount of the width counted from the left edge, and
-	/// wipeRightAmount counted from the right edge (likewise top and bottom); 1 shows it all.
+	/// wipeRightAmount counted from the right edge; 1 shows it all.
 	/// </summary>
 	public override void UpdateLocalVertices()
 	{
@@ -166,11 +164,10 @@ public class FWipeSprite : FSprite
 		Rect rect = _textureRect;
 		float xMin = Mathf.Max(rect.xMin, rect.xMax - _wipeRightAmount * rect.width);
 		float xMax = Mathf.Min(rect.xMax, rect.xMin + _wipeLeftAmount * rect.width);
-		float yMin = Mathf.Max(rect.yMin, rect.yMax - _wipeTopAmount * rect.height);
-		float yMax = Mathf.Min(rect.yMax, rect.yMin + _wipeBottomAmount * rect.height);
+		float yMin = rect.yMin;
+		float yMax = rect.yMax;
 
 		xMax = Mathf.Max(xMin, xMax);
-		yMax = Mathf.Max(yMin, yMax);
 
 		_localVertices[0].Set(xMin, yMax);
 		_localVertices[1].Set(xMax, yMax);
@@ -218,26 +215,6 @@ public class FWipeSprite : FSprite
 		set
 		{
 			_wipeRightAmount = Mathf.Clamp01(value);
-			UpdateLocalVertices();
-		}
-	}
-
-	public float wipeTopAmount
-	{
-		get { return _wipeTopAmount; }
-		set
-		{
-			_wipeTopAmount = Mathf.Clamp01(value);
-			UpdateLocalVertices();
-		}
-	}
-
-	public float wipeBottomAmount
-	{
-		get { return _wipeBottomAmount; }
-		set
-		{
-			_wipeBottomAmount = Mathf.Clamp01(value);
 			UpdateLocalVertices();
 		}
 	}

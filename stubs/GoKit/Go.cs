@@ -19,36 +19,12 @@ namespace GoKit
 public enum EaseType
 {
 	Linear,
-	SineIn,
 	SineOut,
-	SineInOut,
 	QuadIn,
 	QuadOut,
-	QuadInOut,
-	CubicIn,
-	CubicOut,
-	CubicInOut,
-	QuartIn,
-	QuartOut,
-	QuartInOut,
-	QuintIn,
-	QuintOut,
-	QuintInOut,
-	ExpoIn,
-	ExpoOut,
-	ExpoInOut,
-	CircIn,
-	CircOut,
-	CircInOut,
-	ElasticIn,
-	ElasticOut,
-	ElasticInOut,
 	BackIn,
 	BackOut,
-	BackInOut,
-	BounceIn,
-	BounceOut,
-	BounceInOut
+	BackInOut
 }
 
 public class Go : MonoBehaviour
@@ -234,11 +210,6 @@ public class GoTween
 		get { return _duration; }
 	}
 
-	public bool isComplete
-	{
-		get { return _isComplete; }
-	}
-
 	/// <summary>
 	/// Advances the tween; returns true once it is complete.
 	/// </summary>
@@ -305,125 +276,24 @@ public class GoTween
 public static class GoEasing
 {
 	private const float BACK = 1.70158f;
-	private const float PI = (float)Math.PI;
 
 	public static float Ease(EaseType easeType, float t)
 	{
 		switch (easeType)
 		{
-			case EaseType.SineIn: return 1 - Cos(t * PI / 2);
-			case EaseType.SineOut: return Sin(t * PI / 2);
-			case EaseType.SineInOut: return -(Cos(PI * t) - 1) / 2;
-			case EaseType.QuadIn: return PowerIn(t, 2);
-			case EaseType.QuadOut: return PowerOut(t, 2);
-			case EaseType.QuadInOut: return PowerInOut(t, 2);
-			case EaseType.CubicIn: return PowerIn(t, 3);
-			case EaseType.CubicOut: return PowerOut(t, 3);
-			case EaseType.CubicInOut: return PowerInOut(t, 3);
-			case EaseType.QuartIn: return PowerIn(t, 4);
-			case EaseType.QuartOut: return PowerOut(t, 4);
-			case EaseType.QuartInOut: return PowerInOut(t, 4);
-			case EaseType.QuintIn: return PowerIn(t, 5);
-			case EaseType.QuintOut: return PowerOut(t, 5);
-			case EaseType.QuintInOut: return PowerInOut(t, 5);
-			case EaseType.ExpoIn: return t <= 0 ? 0 : Pow(2, 10 * t - 10);
-			case EaseType.ExpoOut: return t >= 1 ? 1 : 1 - Pow(2, -10 * t);
-			case EaseType.ExpoInOut:
-				if (t <= 0) return 0;
-				if (t >= 1) return 1;
-				return t < 0.5f ? Pow(2, 20 * t - 10) / 2 : (2 - Pow(2, -20 * t + 10)) / 2;
-			case EaseType.CircIn: return 1 - Sqrt(1 - t * t);
-			case EaseType.CircOut: return Sqrt(1 - (t - 1) * (t - 1));
-			case EaseType.CircInOut:
-				return t < 0.5f ? (1 - Sqrt(1 - 4 * t * t)) / 2 : (Sqrt(1 - (-2 * t + 2) * (-2 * t + 2)) + 1) / 2;
-			case EaseType.ElasticIn:
-				if (t <= 0) return 0;
-				if (t >= 1) return 1;
-				return -Pow(2, 10 * t - 10) * Sin((10 * t - 10.75f) * (2 * PI / 3));
-			case EaseType.ElasticOut:
-				if (t <= 0) return 0;
-				if (t >= 1) return 1;
-				return Pow(2, -10 * t) * Sin((10 * t - 0.75f) * (2 * PI / 3)) + 1;
-			case EaseType.ElasticInOut:
-				if (t <= 0) return 0;
-				if (t >= 1) return 1;
-				return t < 0.5f
-					? -(Pow(2, 20 * t - 10) * Sin((20 * t - 11.125f) * (2 * PI / 4.5f))) / 2
-					: (Pow(2, -20 * t + 10) * Sin((20 * t - 11.125f) * (2 * PI / 4.5f))) / 2 + 1;
+			case EaseType.SineOut: return (float)Math.Sin(t * Math.PI / 2);
+			case EaseType.QuadIn: return t * t;
+			case EaseType.QuadOut: return 1 - (1 - t) * (1 - t);
 			case EaseType.BackIn: return (BACK + 1) * t * t * t - BACK * t * t;
-			case EaseType.BackOut: return 1 + (BACK + 1) * Pow(t - 1, 3) + BACK * Pow(t - 1, 2);
+			case EaseType.BackOut: return 1 + (BACK + 1) * (t - 1) * (t - 1) * (t - 1) + BACK * (t - 1) * (t - 1);
 			case EaseType.BackInOut:
 			{
 				float s = BACK * 1.525f;
 				return t < 0.5f
-					? (Pow(2 * t, 2) * ((s + 1) * 2 * t - s)) / 2
-					: (Pow(2 * t - 2, 2) * ((s + 1) * (t * 2 - 2) + s) + 2) / 2;
+					? (2 * t) * (2 * t) * ((s + 1) * 2 * t - s) / 2
+					: ((2 * t - 2) * (2 * t - 2) * ((s + 1) * (t * 2 - 2) + s) + 2) / 2;
 			}
-			case EaseType.BounceIn: return 1 - BounceOut(1 - t);
-			case EaseType.BounceOut: return BounceOut(t);
-			case EaseType.BounceInOut: return t < 0.5f ? (1 - BounceOut(1 - 2 * t)) / 2 : (1 + BounceOut(2 * t - 1)) / 2;
 			default: return t;
 		}
-	}
-
-	private static float PowerIn(float t, int power)
-	{
-		return Pow(t, power);
-	}
-
-	private static float PowerOut(float t, int power)
-	{
-		return 1 - Pow(1 - t, power);
-	}
-
-	private static float PowerInOut(float t, int power)
-	{
-		return t < 0.5f ? Pow(2, power - 1) * Pow(t, power) : 1 - Pow(-2 * t + 2, power) / 2;
-	}
-
-	private static float BounceOut(float t)
-	{
-		const float n = 7.5625f;
-		const float d = 2.75f;
-
-		if (t < 1 / d)
-		{
-			return n * t * t;
-		}
-
-		if (t < 2 / d)
-		{
-			t -= 1.5f / d;
-			return n * t * t + 0.75f;
-		}
-
-		if (t < 2.5f / d)
-		{
-			t -= 2.25f / d;
-			return n * t * t + 0.9375f;
-		}
-
-		t -= 2.625f / d;
-		return n * t * t + 0.984375f;
-	}
-
-	private static float Sin(float value)
-	{
-		return (float)Math.Sin(value);
-	}
-
-	private static float Cos(float value)
-	{
-		return (float)Math.Cos(value);
-	}
-
-	private static float Sqrt(float value)
-	{
-		return (float)Math.Sqrt(Math.Max(0, value));
-	}
-
-	private static float Pow(float value, float power)
-	{
-		return (float)Math.Pow(value, power);
 	}
 }

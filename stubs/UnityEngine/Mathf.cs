@@ -65,11 +65,5 @@ namespace UnityEngine
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		// Rounds halves to the even number, as System.Math.Round does.
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
-
-		/// <summary>1 for zero and positive values, -1 for negative ones.</summary>
-		public static float Sign(float f)
-		{
-			return f >= 0f ? 1f : -1f;
-		}
 	}
 }

@@ -28,39 +28,9 @@ namespace UnityEngine
 
 		public float sqrMagnitude { get { return x * x + y * y; } }
 
-		public Vector2 normalized
-		{
-			get
-			{
-				Vector2 v = this;
-				v.Normalize();
-				return v;
-			}
-		}
-
-		public void Normalize()
-		{
-			float length = magnitude;
-			if(length > 1E-05f)
-			{
-				x /= length;
-				y /= length;
-			}
-			else
-			{
-				x = 0f;
-				y = 0f;
-			}
-		}
-
 		public static float Dot(Vector2 a, Vector2 b)
 		{
 			return a.x * b.x + a.y * b.y;
-		}
-
-		public static float Distance(Vector2 a, Vector2 b)
-		{
-			return (a - b).magnitude;
 		}
 
 		/// <summary>The unsigned angle between the two vectors in degrees (0..180).</summary>
