@@ -204,32 +204,20 @@ public class Dialog : FContainer
 			return;
 		}
 
-		float offsetX = 0.0f;
-		float offsetY = 0.0f;
-		float globalScaleX = 1.0f;
-		float globalScaleY = 1.0f;
+		// The screen's centre and top right corner in the dialog's space; a dialog scaled to nothing
+		// has no such space.
+		Vector2 centre = GlobalToLocal(Vector2.zero);
+		Vector2 corner = GlobalToLocal(new Vector2(Futile.screen.halfWidth, Futile.screen.halfHeight));
 
-		FNode node = this;
-		while (node != null)
+		_backdrop.isVisible = float.IsFinite(corner.x) && float.IsFinite(corner.y);
+
+		if (_backdrop.isVisible)
 		{
-			offsetX = node.x + node.scaleX * offsetX;
-			offsetY = node.y + node.scaleY * offsetY;
-			globalScaleX *= node.scaleX;
-			globalScaleY *= node.scaleY;
-			node = node.container;
+			_backdrop.x = centre.x;
+			_backdrop.y = centre.y;
+			_backdrop.width = Mathf.Abs(corner.x - centre.x) * 2.0f * BACKDROP_SIZE;
+			_backdrop.height = Mathf.Abs(corner.y - centre.y) * 2.0f * BACKDROP_SIZE;
 		}
-
-		if (Mathf.Abs(globalScaleX) < 0.001f || Mathf.Abs(globalScaleY) < 0.001f)
-		{
-			_backdrop.isVisible = false;
-			return;
-		}
-
-		_backdrop.isVisible = true;
-		_backdrop.x = -offsetX / globalScaleX;
-		_backdrop.y = -offsetY / globalScaleY;
-		_backdrop.width = Futile.screen.width * BACKDROP_SIZE / globalScaleX;
-		_backdrop.height = Futile.screen.height * BACKDROP_SIZE / globalScaleY;
 	}
 
 	/// <summary>
