@@ -168,9 +168,12 @@ public class LibraryTests
 			Near(logo.uvRect.x + logo.uvRect.width * 0.5f, right.element.uvBottomLeft.x, 0.00001f);
 			Near(logo.uvTopRight.x, right.element.uvTopRight.x, 0.00001f);
 			Near(logo.uvTopRight.y, right.element.uvTopRight.y, 0.00001f);
+			Near(right.element.sourceRect, 0, 0, 210, 180);
+			Near(right.textureRect, -105, -90, 210, 180);
 
 			FSubSprite upper = new FSubSprite("Logo", new Rect(0, 0.5f, 1, 0.5f));
 			Near(90, upper.height);
+			Near(upper.element.sourceRect, 0, 0, 420, 90);
 			Near(logo.uvRect.y + logo.uvRect.height * 0.5f, upper.element.uvBottomLeft.y, 0.00001f);
 			Near(420, logo.sourceSize.x);
 		}
