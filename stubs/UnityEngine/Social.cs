@@ -234,16 +234,8 @@ namespace UnityEngine
 
 			if (posted)
 			{
-				Dictionary<string, string> scores = ReadStore(_scoresKey);
-				string saved;
-
-				if (!scores.TryGetValue(board, out saved) || long.Parse(saved, CultureInfo.InvariantCulture) < score)
-				{
-					scores[board] = score.ToString(CultureInfo.InvariantCulture);
-					WriteStore(_scoresKey, scores);
-				}
-
-				Debug.Log("Social: ReportScore " + score + " to " + board + " (best " + scores[board] + ")");
+				string best = KeepBest(_scoresKey, board, score, score.ToString(CultureInfo.InvariantCulture));
+				Debug.Log("Social: ReportScore " + score + " to " + board + " (best " + best + ")");
 			}
 			else
 			{
@@ -262,15 +254,7 @@ namespace UnityEngine
 
 			if (posted)
 			{
-				Dictionary<string, string> achievements = ReadStore(_achievementsKey);
-				string saved;
-
-				if (!achievements.TryGetValue(achievementID, out saved) || double.Parse(saved, CultureInfo.InvariantCulture) < progress)
-				{
-					achievements[achievementID] = progress.ToString("R", CultureInfo.InvariantCulture);
-					WriteStore(_achievementsKey, achievements);
-				}
-
+				KeepBest(_achievementsKey, achievementID, progress, progress.ToString("R", CultureInfo.InvariantCulture));
 				Debug.Log("Social: ReportProgress " + achievementID + " " + progress.ToString("0.#", CultureInfo.InvariantCulture) + "%");
 			}
 			else
@@ -444,6 +428,23 @@ namespace UnityEngine
 			}
 
 			return entries;
+		}
+
+		/// <summary>
+		/// Saves text under id in the store unless a higher value is saved there; returns what is saved.
+		/// </summary>
+		private static string KeepBest(string key, string id, double value, string text)
+		{
+			Dictionary<string, string> store = ReadStore(key);
+			string saved;
+
+			if (!store.TryGetValue(id, out saved) || double.Parse(saved, CultureInfo.InvariantCulture) < value)
+			{
+				store[id] = text;
+				WriteStore(key, store);
+			}
+
+			return store[id];
 		}
 
 		private static Dictionary<string, string> ReadStore(string key)
