@@ -29,12 +29,10 @@ public class CharacterData
 
 	private static CharacterData _instance;
 
-	// The index space (GetCharInfo(int), GetCharacterCount) holds the start character at index 0
-	// and then the diamond characters, in the file's order. The social-page character (Ninja) is
-	// kept out of it and found by id only: the characters dialog shows indices 1 and up in its grid
-	// and gives Ninja a row of its own. The counts cover the index space too, so the dialog's
-	// "unlocked/count" never shows more unlocked than there are, and 30 of its 32 characters reach
-	// the last characters achievement.
+	// The index space (GetCharInfo(int), GetCharacterCount) holds the social-page character (Ninja)
+	// at index 0, which the characters dialog gives a row of its own, and then, from index 1 (the
+	// dialog's grid), the start character and the diamond characters in the file's order: those
+	// are _characters.
 	private List<CharInfo> _characters = new List<CharInfo>();
 	private List<CharInfo> _allCharacters = new List<CharInfo>();
 
@@ -90,17 +88,17 @@ public class CharacterData
 
 	public int GetCharacterCount()
 	{
-		return _characters.Count;
+		return _allCharacters.Count;
 	}
 
 	public CharInfo GetCharInfo(int index)
 	{
-		if (index < 0 || index >= _characters.Count)
+		if (index < 0 || index >= _allCharacters.Count)
 		{
 			return null;
 		}
 
-		return _characters[index];
+		return _allCharacters[index];
 	}
 
 	public CharInfo GetCharInfo(string characterId)
@@ -117,7 +115,7 @@ public class CharacterData
 	}
 
 	/// <summary>
-	/// The id of Settings' active character, or character 0's when that id is unknown.
+	/// The id of Settings' active character, or the start character's when that id is unknown.
 	/// </summary>
 	public string GetActiveCharacter()
 	{
@@ -135,7 +133,7 @@ public class CharacterData
 	{
 		int count = 0;
 
-		foreach (CharInfo charInfo in _characters)
+		foreach (CharInfo charInfo in _allCharacters)
 		{
 			if (charInfo.unlocked)
 			{
@@ -147,13 +145,13 @@ public class CharacterData
 	}
 
 	/// <summary>
-	/// The characters the player can own in the index space: the start character and the diamond
-	/// characters. It counts the same characters as CountUnlockedCharacters, so PageGame's
-	/// CountUnlockedCharacters() &lt; CountUnlockableCharacters() means some are still locked.
+	/// The unlocked characters and those that diamonds can unlock, so PageGame's
+	/// CountUnlockedCharacters() &lt; CountUnlockableCharacters() means some diamond character is
+	/// still locked, whether the social-page character is unlocked or not.
 	/// </summary>
 	public int CountUnlockableCharacters()
 	{
-		return _characters.Count;
+		return CountUnlockedCharacters() + CountCharactersLeftToUnlock();
 	}
 
 	public int CountCharactersLeftToUnlock()
@@ -269,7 +267,8 @@ public class CharacterData
 					break;
 
 				case "social":
-					break;
+					_allCharacters.Insert(0, charInfo);
+					continue;
 
 				default:
 					throw new FormatException("Characters: unknown unlock \"" + fields[4] + "\": " + line);

@@ -66,13 +66,13 @@ public class FLabelWrap : FLabel
 			
 			foreach(var lineWord in lineWords)
 			{
-				_text = wrappedLine + " " + lineWord;
+				_text = wrappedLine == string.Empty ? lineWord : wrappedLine + " " + lineWord;
 				_doesTextNeedUpdate = true;
 				CreateTextQuads();
 				
 				// Once a word pushes the width past the limit, the line so far is kept and that
 				// word starts the next line.
-				if(textRect.width > _maxLineWidth)
+				if(textRect.width > _maxLineWidth && wrappedLine != string.Empty)
 				{
 					lines.Add(wrappedLine);
 					wrappedLine = lineWord;

@@ -253,6 +253,7 @@ public class Game : FContainer
 				StartRoping();
 			} else {
 				_state = GameStates.Waiting;
+				_progress = 0.0f;
 			}
 		} else {
 			_state = GameStates.Waiting;
@@ -509,7 +510,7 @@ public class Game : FContainer
 			}
 		}
 		
-		if (_nrOfPlatformsCreated > 2) {
+		if (_nrOfPlatformsCreated > 3) {
 			// No diamond on the first generated platform. Before score 10, wide platforms get an
 			// extra 50% chance.
 			if (_shuffleBagDiamonds.Next() || (Stats.instance.scoreGame < 10 && topAmount >= 5 && NMRandom.Int(100) < 50)) {
@@ -884,7 +885,7 @@ public class Game : FContainer
 			if (_player.state == PlayerStates.Walked_Off) {
 				// The fall ends 70% of the game height below the screen, relative to the current
 				// camera, with one impact shake when it gets there.
-				float drop = -Defines.GAME_HEIGHT * 0.7f - _offsetY;
+				float drop = -Defines.GAME_HEIGHT * 0.7f - _offsetY * Defines.GAME_SCALE_INV;
 				if (_player.y > drop) {
 					_player.x -= 175.0f * time * _ropeSpeedFraction;
 					_player.dropSpeed += 800.0f * time;

@@ -284,6 +284,7 @@ public class GameOverMenu : FContainer {
 		case GameOverExtraButtons.FreeGift:
 			_activeButtonExtra = _buttonFreeGift;
 			_giveExtraButtonExtraDelay = true;
+			FreeGiftManager.instance.currentGiftHasBeenOffered = true;
 			
 			break;
 		case GameOverExtraButtons.WatchVideo:

@@ -568,7 +568,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
         SoundPlayer.instance.PauseMusic();
 
         CharInfo charInfo = CharacterData.instance.GetCharInfo(CharacterData.instance.GetActiveCharacter());
-        charInfo.record = Stats.instance.scoreGame;
+        charInfo.record = Mathf.Max(charInfo.record, Stats.instance.scoreGame);
         CharacterData.instance.Save();
 
         _stateMachine.state = GamePageStates.Ending;

@@ -141,19 +141,21 @@ public class DataTests
 	{
 		using (GameHarness game = Boot())
 		{
-			CharacterData.instance.GetCharInfo("Pirate").unlocked = true;
+			// A new player's start character has its tile in the grid, selected.
 			game.TapOn("Button_Characters", 1);
+			Assert.True(game.Shows("Unlocked: 1/33"));
+			Assert.Equal("Rookie", ((CharacterView)game.Find("Character_Select").node.container).charInfo.characterId);
 			game.TapOn("Telbetor", 1);
 
 			Assert.Contains("OpenURL: https://www.facebook.com/Telbetor", game.Output);
-			Assert.True(game.Shows("Unlocked: 2/32"));
+			Assert.True(game.Shows("Unlocked: 2/33"));
 			Assert.Equal("Ninja", Settings.instance.activeCharacter);
 
-			game.TapOn("Characters/Pirate", 1);
+			game.TapOn("Characters/Rookie", 1);
 			game.Restart();
 
 			Assert.True(CharacterData.instance.GetCharInfo("Ninja").unlocked);
-			Assert.Equal("Pirate", CharacterData.instance.GetActiveCharacter());
+			Assert.Equal("Rookie", Settings.instance.activeCharacter);
 		}
 	}
 
@@ -225,15 +227,12 @@ public class DataTests
 		using (GameHarness game = Boot())
 		{
 			CharacterData characters = CharacterData.instance;
-			Assert.Equal(32, characters.GetCharacterCount());
 
-			// Ninja stays out of the counts. Each prize is a locked diamond character, and
-			// PageGame reads unlocked < unlockable as "some are left to unlock".
-			characters.GetCharInfo("Ninja").unlocked = true;
-
+			// Each prize is a locked diamond character, and PageGame reads unlocked < unlockable
+			// as "some are left to unlock", whether Ninja is unlocked or not.
 			for (int unlocked = 1; unlocked < 32; unlocked++)
 			{
-				Assert.Equal(unlocked, characters.CountUnlockedCharacters());
+				characters.GetCharInfo("Ninja").unlocked = unlocked % 2 == 0;
 				Assert.Equal(32 - unlocked, characters.CountCharactersLeftToUnlock());
 				Assert.True(characters.CountUnlockedCharacters() < characters.CountUnlockableCharacters());
 
@@ -242,9 +241,14 @@ public class DataTests
 				prize.unlocked = true;
 			}
 
-			Assert.Equal(0, characters.CountCharactersLeftToUnlock());
-			Assert.Equal(32, characters.CountUnlockableCharacters());
 			Assert.Null(characters.GetRandomPrizeCharacter());
+			foreach (bool ninja in new[] { false, true })
+			{
+				characters.GetCharInfo("Ninja").unlocked = ninja;
+				Assert.Equal(characters.CountUnlockedCharacters(), characters.CountUnlockableCharacters());
+			}
+			game.TapOn("Button_Characters", 1);
+			Assert.True(game.Shows("Unlocked: 33/33"));
 		}
 	}
 

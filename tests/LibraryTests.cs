@@ -124,6 +124,8 @@ public class LibraryTests
 			Assert.Equal("aa\nbb cc\ndd", label.text);
 			label.maxLineWidth = 48;
 			Assert.Equal("aa\nbb\ncc\ndd", label.text);
+			// A first word that fits alone starts its line, with no empty line before it.
+			Assert.Equal("ab\ncd", new FLabelWrap("Font", "ab cd", 40).text);
 		}
 	}
 

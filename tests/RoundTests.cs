@@ -31,15 +31,18 @@ public class RoundTests
 	{
 		using (GameHarness game = Play(true))
 		{
+			CharacterData.instance.GetCharInfo("Rookie").record = 50;
 			WaitForRope(game);
 			game.Tap(0, 0);
-			game.Wait(3);
+			game.Wait(4.6f);
 
 			Player player = Node<Player>(game);
 			Assert.Equal(PlayerStates.Crashed, player.state);
 			Assert.False(player.crashedAgainstNextPlatform);
 			Assert.Equal(1, Stats.instance.gamesPlayed);
 			Assert.Equal(0, Stats.instance.scoreLast);
+			// The character keeps its best round.
+			Assert.Equal(50, CharacterData.instance.GetCharInfo("Rookie").record);
 			Assert.True(game.Shows("Button_Replay"));
 		}
 	}
@@ -49,12 +52,53 @@ public class RoundTests
 	{
 		using (GameHarness game = Play(false))
 		{
-			game.Wait(5);
+			game.Wait(6.5f);
 
 			Assert.Equal(PlayerStates.Walked_Off, Node<Player>(game).state);
 			Assert.Equal(1, Stats.instance.walkedOffBackTotal);
 			Assert.Equal(1, Stats.instance.gamesPlayed);
 			Assert.True(game.Shows("Button_Replay"));
+		}
+	}
+
+	[Fact]
+	public void RopeWaitsAfterALandingAndTheFallOffTheBackHitsAfterALongRound()
+	{
+		using (GameHarness game = Play(false))
+		{
+			// Half a second landed, half a second for the camera, then 0.35 s before the rope.
+			SwingTo(game, to => 0);
+			int frames = 0;
+			for (; Node<Player>(game).state != PlayerStates.Roping; frames++)
+			{
+				game.Frames(1);
+			}
+			Assert.True(frames * GameHarness.FrameTime > 1.3f, frames + " frames");
+
+			for (int jump = 0; jump < 20; jump++)
+			{
+				SwingTo(game, to => 0);
+			}
+			game.Down(0, 0);
+			while (Node<Player>(game).state != PlayerStates.Walked_Off)
+			{
+				game.Frames(1);
+			}
+			game.ClearOutput();
+			game.Frames(60);
+			Assert.Contains("Sound: Hit", game.Output);
+		}
+	}
+
+	[Fact]
+	public void FirstGeneratedPlatformHasNoDiamond()
+	{
+		for (int round = 0; round < 20; round++)
+		{
+			using (GameHarness game = Play(true))
+			{
+				Assert.False(Target(game).HasDiamond());
+			}
 		}
 	}
 

@@ -80,13 +80,13 @@ public class UiTests
 		using (GameHarness game = Boot())
 		{
 			game.TapOn("Button_Characters", 1);
-			Assert.True(game.Shows("Unlocked: 1/32"));
+			Assert.True(game.Shows("Unlocked: 1/33"));
 			game.TapOn("Button_Close", 1);
-			Assert.False(game.Shows("Unlocked: 1/32"));
+			Assert.False(game.Shows("Unlocked: 1/33"));
 			game.TapOn("Button_Characters", 1);
 			game.Back();
 			game.Wait(1);
-			Assert.False(game.Shows("Unlocked: 1/32"));
+			Assert.False(game.Shows("Unlocked: 1/33"));
 
 			game.TapOn("Button_Settings", 1);
 			game.TapOn("Credits", 1);
@@ -172,11 +172,15 @@ public class UiTests
 		using (GameHarness game = Boot())
 		{
 			PlayAndCrash(game);
+			// No record yet, so no free gift either.
+			Assert.False(game.Shows("Earn") || game.Shows("Free"));
+
+			// A record brings the gift; once offered and left unopened, the video takes its place.
+			Stats.instance.scoreRecord = 3;
 			for (int i = 2; i <= 4; i++)
 			{
-				// No record yet, so no free gift either.
-				Assert.False(game.Shows("Earn") || game.Shows("Free"));
 				PlayAndCrash(game, "Button_Replay");
+				Assert.True(game.Shows("Free") == (i < 4) && game.Shows("Earn") == (i == 4));
 			}
 			Assert.Equal(4, Stats.instance.gamesPlayed);
 			game.TapOn("Earn", 1);

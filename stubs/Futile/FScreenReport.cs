@@ -1,8 +1,8 @@
 // Stand-in extra for the host (not part of Futile): what the screen shows, in place of the missing
 // renderer. It walks Futile.stage and then the added stages in order and lists every visible node
-// (isVisible down the tree and the product of the alphas above zero) with its depth, kind (class
-// name), centre on the screen in points (sprites: their rect's centre, labels: their text rect's,
-// containers: their origin) and its element name (sprites) or text (labels).
+// (isVisible down the tree, the product of the alphas above zero and no scale of 0) with its
+// depth, kind (class name), centre on the screen in points (sprites: their rect's centre, labels:
+// their text rect's, containers: their origin) and its element name (sprites) or text (labels).
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -71,7 +71,7 @@ public static class FScreenReport
 	{
 		float alpha = parentAlpha * node.alpha;
 
-		if (!node.isVisible || alpha <= 0)
+		if (!node.isVisible || alpha <= 0 || node.scaleX == 0 || node.scaleY == 0)
 		{
 			return;
 		}
