@@ -209,7 +209,7 @@ public class Dialog : FContainer
 		Vector2 centre = GlobalToLocal(Vector2.zero);
 		Vector2 corner = GlobalToLocal(new Vector2(Futile.screen.halfWidth, Futile.screen.halfHeight));
 
-		_backdrop.isVisible = float.IsFinite(corner.x) && float.IsFinite(corner.y);
+		_backdrop.isVisible = !float.IsNaN(corner.x) && !float.IsInfinity(corner.x) && !float.IsNaN(corner.y) && !float.IsInfinity(corner.y);
 
 		if (_backdrop.isVisible)
 		{

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using GameBasics;
 
-// DialogUnlockStates is declared once, beside the other enums in AchievementsStatic.cs.
-
 /// <summary>
 /// Celebration dialog: picks a random prize character, unlocks it, makes it active, then plays an
 /// idle delay, a swing onto the centre platform and a landed loop.

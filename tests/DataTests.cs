@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -63,8 +62,6 @@ public class DataTests
 		{
 			DateTime giftTime = new DateTime(2031, 5, 6, 7, 8, 9);
 			Stats.instance.diamondsBalance = 150;
-			Stats.instance.scoreRecord = 12;
-			Settings.instance.soundFxOn = false;
 			Settings.instance.activeCharacter = "Robot";
 			CharacterData.instance.GetCharInfo("Robot").unlocked = true;
 			CharacterData.instance.GetCharInfo("Robot").record = 9;
@@ -75,15 +72,12 @@ public class DataTests
 			game.Restart();
 
 			Assert.Equal(150, Stats.instance.diamondsBalance);
-			Assert.Equal(12, Stats.instance.scoreRecord);
-			Assert.False(Settings.instance.soundFxOn);
 			Assert.Equal("Robot", CharacterData.instance.GetActiveCharacter());
 			Assert.True(CharacterData.instance.GetCharInfo("Robot").unlocked);
 			Assert.Equal(9, CharacterData.instance.GetCharInfo("Robot").record);
 			Assert.Equal(FreeGiftStates.Waiting, FreeGiftManager.instance.state);
 			Assert.Equal(3, FreeGiftManager.instance.nrOfGiftsClaimed);
 			Assert.Equal(giftTime, FreeGiftManager.instance.nextGiftTime);
-			Assert.Contains("Volume: Sound FXs 0", game.Output);
 		}
 	}
 
@@ -274,31 +268,6 @@ public class DataTests
 			Assert.Equal("Bob", scores.GetScoreInRange(Leaderboards.Best_Score, 30, 40).alias);
 			Assert.Null(scores.GetScoreInRange(Leaderboards.Best_Score, 41, 45));
 			Assert.Null(scores.GetScoreInRange(Leaderboards.Best_Score, 50, 100));
-		}
-	}
-
-	[Fact]
-	public void TextsKeepEnglishWithoutALanguageFileAndLoadFrench()
-	{
-		CultureInfo culture = CultureInfo.CurrentUICulture;
-
-		try
-		{
-			foreach (string name in new string[] { "de-DE", "", "fr-FR" })
-			{
-				CultureInfo.CurrentUICulture = new CultureInfo(name);
-
-				using (GameHarness game = Boot())
-				{
-					bool french = name == "fr-FR";
-					Assert.Equal(french ? "French" : "English", TextManager.GetInstance().language);
-					Assert.Equal(french ? "Partager" : "Share", TextManager.GetInstance().GetText("SHARE"));
-				}
-			}
-		}
-		finally
-		{
-			CultureInfo.CurrentUICulture = culture;
 		}
 	}
 

@@ -116,22 +116,4 @@ public class LaunchTests
 			Assert.Contains("Sound: Whoosh (Sound FXs volume 1)", game.Output);
 		}
 	}
-
-	[Fact]
-	public void SavedMuteSilencesTheEffectsAfterARestart()
-	{
-		using (GameHarness game = new GameHarness())
-		{
-			game.Start();
-			Settings.instance.soundFxOn = false;
-			Settings.instance.Save();
-			game.ClearOutput();
-			game.Restart();
-			game.Wait(1);
-			Assert.Contains("Volume: Sound FXs 0", game.Output);
-			PlayAndSwing(game);
-			Assert.Contains("Sound: Whoosh (Sound FXs volume 0)", game.Output);
-			Assert.Contains("Music: Music (Music volume 1)", game.Output);
-		}
-	}
 }

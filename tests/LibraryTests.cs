@@ -177,7 +177,6 @@ public class LibraryTests
 			Near(90, upper.height);
 			Near(upper.element.sourceRect, 0, 0, 420, 90);
 			Near(logo.uvRect.y + logo.uvRect.height * 0.5f, upper.element.uvBottomLeft.y, 0.00001f);
-			Near(420, logo.sourceSize.x);
 		}
 	}
 

@@ -28,7 +28,6 @@ public static class AudioController
 	private const string MusicCategory = "Music";
 
 	private static Dictionary<string, float> _categoryVolumes = new Dictionary<string, float>();
-	private static Dictionary<string, AudioItem> _items = new Dictionary<string, AudioItem>();
 	private static string _musicId;
 	private static bool _musicPlaying;
 	private static bool _musicPaused;
@@ -41,7 +40,6 @@ public static class AudioController
 	private static void Reset()
 	{
 		_categoryVolumes.Clear();
-		_items.Clear();
 		_musicId = null;
 		_musicPlaying = false;
 		_musicPaused = false;
@@ -130,17 +128,10 @@ public static class AudioController
 		return _categoryVolumes.TryGetValue(category, out volume) ? volume : 1f;
 	}
 
-	/// <summary>Every id is an item with one sub-item, made on first request.</summary>
+	/// <summary>No audio items are set up here.</summary>
 	public static AudioItem GetAudioItem(string audioID)
 	{
-		AudioItem item;
-		if(!_items.TryGetValue(audioID, out item))
-		{
-			item = new AudioItem();
-			item.subItems = new AudioSubItem[] { new AudioSubItem() };
-			_items[audioID] = item;
-		}
-		return item;
+		return null;
 	}
 
 	private static void Print(string what, string category, float delay)

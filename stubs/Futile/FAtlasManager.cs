@@ -128,19 +128,13 @@ public class FAtlas
 /// </summary>
 public class FFont
 {
-	private string _name;
 	private float _lineHeight;
-	private float _glyphWidth;
-	private float _glyphHeight;
 	private Dictionary<char, FAtlasElement> _charElements = new Dictionary<char, FAtlasElement>();
 	private FAtlas _atlas;
 
 	public FFont(string name, float lineHeight, float glyphWidth, float glyphHeight, string characters)
 	{
-		_name = name;
 		_lineHeight = lineHeight;
-		_glyphWidth = glyphWidth;
-		_glyphHeight = glyphHeight;
 
 		List<string> names = new List<string>();
 		List<Vector2> sizes = new List<Vector2>();
@@ -167,24 +161,9 @@ public class FFont
 		}
 	}
 
-	public string name
-	{
-		get { return _name; }
-	}
-
 	public float lineHeight
 	{
 		get { return _lineHeight; }
-	}
-
-	public float glyphWidth
-	{
-		get { return _glyphWidth; }
-	}
-
-	public float glyphHeight
-	{
-		get { return _glyphHeight; }
 	}
 
 	/// <summary>
@@ -209,7 +188,6 @@ public class FTextParams
 
 public class FAtlasManager
 {
-	private List<FAtlas> _atlases = new List<FAtlas>();
 	private Dictionary<string, FAtlasElement> _elementsByName = new Dictionary<string, FAtlasElement>();
 	private Dictionary<string, FFont> _fontsByName = new Dictionary<string, FFont>();
 
@@ -275,7 +253,6 @@ public class FAtlasManager
 
 		FAtlas atlas = new FAtlas(resourcePath);
 		atlas.Layout(names, sizes);
-		_atlases.Add(atlas);
 
 		for (int i = 0; i < atlas.elements.Count; i++)
 		{

@@ -1,6 +1,6 @@
 // Stand-in for the Futile 2D framework: FButton, a sprite that takes touches. A touch that begins
-// inside the hit rect (in the button's space) is the button's and fires SignalPress; ending
-// inside it fires SignalRelease. The button is a touch target while it is on a stage.
+// inside the hit rect (in the button's space) is the button's; ending inside it fires
+// SignalRelease. The button is a touch target while it is on a stage.
 using System;
 using UnityEngine;
 
@@ -10,8 +10,6 @@ public class FButton : FContainer, FSingleTouchableInterface
 
 	protected FAtlasElement _upElement;
 	protected FAtlasElement _downElement;
-	protected FAtlasElement _overElement;
-	protected string _clickSoundName;
 
 	protected bool _useColors;
 	protected Color _upColor;
@@ -22,15 +20,12 @@ public class FButton : FContainer, FSingleTouchableInterface
 
 	protected bool _isTouchDown;
 
-	public event Action<FButton> SignalPress;
 	public event Action<FButton> SignalRelease;
 
-	public FButton(string upElementName, string downElementName = null, string overElementName = null, string clickSoundName = null) : base()
+	public FButton(string upElementName) : base()
 	{
 		_upElement = Futile.atlasManager.GetElementWithName(upElementName);
-		_downElement = downElementName != null ? Futile.atlasManager.GetElementWithName(downElementName) : _upElement;
-		_overElement = overElementName != null ? Futile.atlasManager.GetElementWithName(overElementName) : _upElement;
-		_clickSoundName = clickSoundName;
+		_downElement = _upElement;
 
 		_sprite = new FSprite(_upElement);
 		AddChild(_sprite);
@@ -86,7 +81,6 @@ public class FButton : FContainer, FSingleTouchableInterface
 	{
 		_upElement = Futile.atlasManager.GetElementWithName(upElementName);
 		_downElement = Futile.atlasManager.GetElementWithName(downElementName);
-		_overElement = Futile.atlasManager.GetElementWithName(overElementName);
 
 		_sprite.element = _isTouchDown ? _downElement : _upElement;
 	}
@@ -140,11 +134,6 @@ public class FButton : FContainer, FSingleTouchableInterface
 
 		_isTouchDown = true;
 		ShowDown();
-
-		if (SignalPress != null)
-		{
-			SignalPress(this);
-		}
 
 		return true;
 	}

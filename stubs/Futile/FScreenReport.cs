@@ -130,9 +130,4 @@ public static class FScreenReport
 
 		writer.Flush();
 	}
-
-	public static void Print()
-	{
-		Print(System.Console.Out);
-	}
 }

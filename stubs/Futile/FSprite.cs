@@ -14,7 +14,6 @@ public class FShader
 {
 	public static FShader Basic = new FShader("Basic");
 	public static FShader Additive = new FShader("Additive");
-	public static FShader SolidColored = new FShader("SolidColored");
 
 	public string name;
 
@@ -32,12 +31,9 @@ public class FRenderLayer
 	public Vector3[] vertices;
 	public Vector2[] uvs;
 	public Color[] colors;
-	public FFacetType facetType;
-	public int vertsChangeCount;
 
 	public FRenderLayer(FFacetType facetType, int numberOfFacets)
 	{
-		this.facetType = facetType;
 		int vertexCount = numberOfFacets * (facetType == FFacetType.Quad ? 4 : 3);
 		vertices = new Vector3[vertexCount];
 		uvs = new Vector2[vertexCount];
@@ -46,7 +42,6 @@ public class FRenderLayer
 
 	public void HandleVertsChange()
 	{
-		vertsChangeCount++;
 	}
 }
 
@@ -236,11 +231,6 @@ public class FSprite : FNode
 	public FRenderLayer renderLayer
 	{
 		get { return _renderLayer; }
-	}
-
-	public int numberOfFacets
-	{
-		get { return _numberOfFacets; }
 	}
 
 	/// <summary>

@@ -1,6 +1,6 @@
 // Stand-in for the Futile 2D framework: the sprite kinds FSliceSprite (an element stretched to a
 // width and height with fixed insets, nine quads), FWipeSprite (an element cut from its sides)
-// and FBicolorSprite (a vertical gradient from topColor to bottomColor).
+// and FBicolorSprite (a plain sprite here).
 using UnityEngine;
 
 public class FSliceSprite : FSprite
@@ -222,51 +222,7 @@ public class FWipeSprite : FSprite
 
 public class FBicolorSprite : FSprite
 {
-	private Color _topColor = Color.white;
-	private Color _bottomColor = Color.white;
-
 	public FBicolorSprite(string elementName) : base(Futile.atlasManager.GetElementWithName(elementName))
 	{
-	}
-
-	/// <summary>
-	/// The top vertices get topColor and the bottom ones bottomColor, each tinted by color and
-	/// alpha.
-	/// </summary>
-	public override void PopulateRenderLayer()
-	{
-		base.PopulateRenderLayer();
-
-		if (_isOnStage && _firstFacetIndex != -1)
-		{
-			int vertexIndex0 = _firstFacetIndex * 4;
-			Color top = _alphaColor * _topColor;
-			Color bottom = _alphaColor * _bottomColor;
-
-			_renderLayer.colors[vertexIndex0] = top;
-			_renderLayer.colors[vertexIndex0 + 1] = top;
-			_renderLayer.colors[vertexIndex0 + 2] = bottom;
-			_renderLayer.colors[vertexIndex0 + 3] = bottom;
-		}
-	}
-
-	public Color topColor
-	{
-		get { return _topColor; }
-		set
-		{
-			_topColor = value;
-			_isMeshDirty = true;
-		}
-	}
-
-	public Color bottomColor
-	{
-		get { return _bottomColor; }
-		set
-		{
-			_bottomColor = value;
-			_isMeshDirty = true;
-		}
 	}
 }

@@ -173,27 +173,13 @@ public class Futile : MonoBehaviour
 
 public class FScreen
 {
-	private int _pixelWidth;
-	private int _pixelHeight;
 	private float _width;
 	private float _height;
 
 	public FScreen(int pixelWidth, int pixelHeight)
 	{
-		_pixelWidth = pixelWidth;
-		_pixelHeight = pixelHeight;
 		_width = pixelWidth * Futile.resourceScaleInverse;
 		_height = pixelHeight * Futile.resourceScaleInverse;
-	}
-
-	public int pixelWidth
-	{
-		get { return _pixelWidth; }
-	}
-
-	public int pixelHeight
-	{
-		get { return _pixelHeight; }
 	}
 
 	public float width

@@ -30,11 +30,6 @@ public static class RXRandom
 	{
 		return (float)_random.NextDouble();
 	}
-
-	public static float Range(float low, float high)
-	{
-		return low + (high - low) * (float)_random.NextDouble();
-	}
 }
 
 public class RXScroller
@@ -62,12 +57,6 @@ public class RXScroller
 		_previousPos = startPos;
 		_boundsMin = boundsMin;
 		_boundsMax = boundsMax;
-	}
-
-	public float boundsMin
-	{
-		get { return _boundsMin; }
-		set { _boundsMin = value; }
 	}
 
 	public float boundsMax

@@ -1,5 +1,5 @@
 // Stand-in for the GoKit tween library: Go.to(target, duration, TweenConfig) moves named float
-// properties or fields of the target (found by reflection) from their values when the tween's delay
+// properties of the target (found by reflection) from their values when the tween's delay
 // has passed to the end values, along an ease, and lands exactly on the end values. Go is a
 // MonoBehaviour on its own GameObject, made on first use; the engine updates it each frame.
 using System;
@@ -88,7 +88,6 @@ public class TweenConfig
 	{
 		public string propertyName;
 		public float endValue;
-		public bool isRelative;
 	}
 
 	internal List<FloatProperty> properties = new List<FloatProperty>();
@@ -103,14 +102,13 @@ public class TweenConfig
 	}
 
 	/// <summary>
-	/// A relative end value is added to the property's value at the tween's start.
+	/// No caller tweens relative to the start value: isRelative is not read.
 	/// </summary>
 	public TweenConfig floatProp(string propertyName, float endValue, bool isRelative = false)
 	{
 		FloatProperty property = new FloatProperty();
 		property.propertyName = propertyName;
 		property.endValue = endValue;
-		property.isRelative = isRelative;
 		properties.Add(property);
 		return this;
 	}
@@ -139,8 +137,6 @@ public class GoTween
 		public Action<float> setter;
 		public float startValue;
 		public float endValue;
-		public bool isRelative;
-		public float configValue;
 	}
 
 	private object _target;
@@ -162,14 +158,13 @@ public class GoTween
 			TweenConfig.FloatProperty property = config.properties[i];
 			PropertyTween propertyTween = new PropertyTween();
 			BindProperty(target, property.propertyName, propertyTween);
-			propertyTween.configValue = property.endValue;
-			propertyTween.isRelative = property.isRelative;
+			propertyTween.endValue = property.endValue;
 			_propertyTweens.Add(propertyTween);
 		}
 	}
 
 	/// <summary>
-	/// The most derived public float property (readable and writable) or field of that name, so a
+	/// The most derived public float property (readable and writable) of that name, so a
 	/// subclass's 'new' member wins over the one it hides.
 	/// </summary>
 	private static void BindProperty(object target, string propertyName, PropertyTween propertyTween)
@@ -186,28 +181,14 @@ public class GoTween
 				propertyTween.setter = (float value) => propertyInfo.SetValue(target, value, null);
 				return;
 			}
-
-			FieldInfo fieldInfo = type.GetField(propertyName, flags);
-
-			if (fieldInfo != null && fieldInfo.FieldType == typeof(float))
-			{
-				propertyTween.getter = () => (float)fieldInfo.GetValue(target);
-				propertyTween.setter = (float value) => fieldInfo.SetValue(target, value);
-				return;
-			}
 		}
 
-		throw new ArgumentException("GoTween: " + target.GetType().Name + " has no public float property or field named '" + propertyName + "'");
+		throw new ArgumentException("GoTween: " + target.GetType().Name + " has no public float property named '" + propertyName + "'");
 	}
 
 	public object target
 	{
 		get { return _target; }
-	}
-
-	public float duration
-	{
-		get { return _duration; }
 	}
 
 	/// <summary>
@@ -233,9 +214,7 @@ public class GoTween
 
 			for (int i = 0; i < _propertyTweens.Count; i++)
 			{
-				PropertyTween propertyTween = _propertyTweens[i];
-				propertyTween.startValue = propertyTween.getter();
-				propertyTween.endValue = propertyTween.isRelative ? propertyTween.startValue + propertyTween.configValue : propertyTween.configValue;
+				_propertyTweens[i].startValue = _propertyTweens[i].getter();
 			}
 		}
 

@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using System.Text.Json.Serialization.Metadata;
 
 namespace JsonFx.Json
 {
@@ -56,7 +55,7 @@ namespace JsonFx.Json
 			_settings = settings ?? new JsonReaderSettings();
 		}
 
-		/// <summary>Creates T with its parameterless constructor (at any visibility), so members missing from the text keep their initial values.</summary>
+		/// <summary>Creates T with its parameterless constructor, so members missing from the text keep their initial values.</summary>
 		public T Deserialize<T>()
 		{
 			return JsonSerializer.Deserialize<T>(_input, JsonOptions.Create(_settings._converters));
@@ -107,26 +106,8 @@ namespace JsonFx.Json
 				options.Converters.Add(new ConverterBridge(new List<JsonConverter>(converters)));
 			}
 			options.Converters.Add(new JsonStringEnumConverter());
-			DefaultJsonTypeInfoResolver resolver = new DefaultJsonTypeInfoResolver();
-			resolver.Modifiers.Add(UseParameterlessConstructor);
-			options.TypeInfoResolver = resolver;
 			_cache[key.ToString()] = options;
 			return options;
-		}
-
-		// A class whose only parameterless constructor is not public is still made with it.
-		private static void UseParameterlessConstructor(JsonTypeInfo typeInfo)
-		{
-			Type type = typeInfo.Type;
-			if(typeInfo.Kind != JsonTypeInfoKind.Object || type.IsAbstract || type.IsInterface || type.IsValueType || type.GetConstructors().Length > 0)
-			{
-				return;
-			}
-			ConstructorInfo constructor = type.GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-			if(constructor != null)
-			{
-				typeInfo.CreateObject = () => constructor.Invoke(null);
-			}
 		}
 	}
 

@@ -1,5 +1,5 @@
-// Stand-in for the UniRate rating-prompt plug-in: events are counted, and from the tenth on (while the user
-// has not declined) the prompt's title and message are printed once a run, if the handlers allow it.
+// Stand-in for the UniRate rating-prompt plug-in: events are counted, and from the tenth on the prompt's
+// title and message are printed once a run, if the handlers allow it. The user never declines here.
 using System;
 using UnityEngine;
 
@@ -19,7 +19,6 @@ public class UniRate
 
 	private int _eventCount;
 	private bool _prompted;
-	private bool _declinedThisVersion;
 
 	/// <summary>Every handler must return true for the prompt to show; with none it shows.</summary>
 	public event ShouldUniRatePromptForRatingDelegate ShouldUniRatePromptForRating;
@@ -43,13 +42,13 @@ public class UniRate
 
 	public bool declinedThisVersion
 	{
-		get { return _declinedThisVersion; }
+		get { return false; }
 	}
 
 	public void LogEvent(bool canPrompt)
 	{
 		_eventCount++;
-		if(!canPrompt || _prompted || _declinedThisVersion || _eventCount < EventsUntilPrompt)
+		if(!canPrompt || _prompted || _eventCount < EventsUntilPrompt)
 		{
 			return;
 		}

@@ -43,21 +43,11 @@ namespace UnityEngine
 		{
 			string call = _label + "." + methodName + "(" + FormatArguments(args) + ")";
 			Print(call);
-			if(_locale != null)
+			if(_locale != null && methodName == "toString")
 			{
-				switch(methodName)
-				{
-					case "toString": return Answer<T>(_locale.Name.Replace('-', '_'));
-					case "getLanguage": return Answer<T>(_locale.TwoLetterISOLanguageName);
-					case "getCountry": return Answer<T>(CountryOf(_locale));
-				}
+				return Answer<T>(_locale.Name.Replace('-', '_'));
 			}
 			return Default<T>(call);
-		}
-
-		public void CallStatic(string methodName, params object[] args)
-		{
-			Print(_className + "." + methodName + "(" + FormatArguments(args) + ")");
 		}
 
 		public T CallStatic<T>(string methodName, params object[] args)
@@ -71,11 +61,6 @@ namespace UnityEngine
 				return (T)(object)locale;
 			}
 			return Default<T>(call);
-		}
-
-		public void Set<T>(string fieldName, T value)
-		{
-			Print(_label + "." + fieldName + " = " + FormatArgument(value));
 		}
 
 		public T GetStatic<T>(string fieldName)
@@ -101,12 +86,6 @@ namespace UnityEngine
 				return (T)(object)new AndroidJavaObject("java.lang.Object", label);
 			}
 			return default(T);
-		}
-
-		private static string CountryOf(CultureInfo culture)
-		{
-			int dash = culture.Name.IndexOf('-');
-			return dash < 0 ? string.Empty : culture.Name.Substring(dash + 1);
 		}
 
 		private static string NormaliseClassName(string className)

@@ -81,11 +81,6 @@ namespace UnityEngine
 			Console.WriteLine("Screenshot: " + path + " (" + width + "x" + height + ")");
 		}
 
-		public static void CaptureScreenshot(string filename, int superSize)
-		{
-			CaptureScreenshot(filename);
-		}
-
 		private static byte[] CreateBlankPng(int width, int height)
 		{
 			MemoryStream png = new MemoryStream();

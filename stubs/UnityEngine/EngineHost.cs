@@ -2,7 +2,6 @@
 // plays the engine's part. It keeps the objects and behaviours, runs the frames, feeds the touches and the
 // back key into Input, and sends the pause and quit messages.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -29,15 +28,12 @@ namespace UnityEngine
 			public MethodInfo awake;
 			public MethodInfo start;
 			public MethodInfo update;
-			public MethodInfo onEnable;
-			public MethodInfo onDisable;
 			public MethodInfo onApplicationPause;
 			public MethodInfo onApplicationQuit;
 		}
 
 		private static List<GameObject> _gameObjects = new List<GameObject>();
 		private static List<Behaviour> _behaviours = new List<Behaviour>();
-		private static List<Coroutine> _coroutines = new List<Coroutine>();
 		private static Dictionary<Type, Lifecycle> _lifecycles = new Dictionary<Type, Lifecycle>();
 
 		private static Queue<FingerEvent> _fingerEvents = new Queue<FingerEvent>();
@@ -52,7 +48,7 @@ namespace UnityEngine
 		public static event Action Resetting;
 
 		/// <summary>
-		/// Forgets every object, behaviour, coroutine, input and the time (no callbacks are made; old
+		/// Forgets every object, behaviour, input and the time (no callbacks are made; old
 		/// objects compare equal to null from now on), makes dataFolder the save folder
 		/// (Application.persistentDataPath) and has PlayerPrefs read it again. The screen size is kept.
 		/// </summary>
@@ -68,7 +64,6 @@ namespace UnityEngine
 			}
 			_gameObjects.Clear();
 			_behaviours.Clear();
-			_coroutines.Clear();
 
 			_fingerEvents.Clear();
 			_touchActive = false;
@@ -100,9 +95,8 @@ namespace UnityEngine
 
 		/// <summary>
 		/// One frame: time advances by deltaTime; the next queued touch change and the back key show in
-		/// Input; each live, enabled behaviour in the order added (also those added during the frame)
-		/// gets Start the first time, then Update; then each coroutine started before this frame takes
-		/// one step. Exceptions from the game's code propagate.
+		/// Input; each live behaviour in the order added (also those added during the frame) gets Start
+		/// the first time, then Update. Exceptions from the game's code propagate.
 		/// </summary>
 		public static void Step(float deltaTime)
 		{
@@ -114,7 +108,7 @@ namespace UnityEngine
 			for(int i = 0; i < _behaviours.Count; i++)
 			{
 				Behaviour behaviour = _behaviours[i];
-				if(behaviour._destroyed || !behaviour.enabled)
+				if(behaviour._destroyed)
 				{
 					continue;
 				}
@@ -125,14 +119,6 @@ namespace UnityEngine
 					{
 						behaviour._start();
 					}
-					else if(behaviour._startCoroutine != null)
-					{
-						((MonoBehaviour)behaviour).StartCoroutine(behaviour._startCoroutine());
-					}
-					if(behaviour._destroyed || !behaviour.enabled)
-					{
-						continue;
-					}
 				}
 				if(behaviour._update != null)
 				{
@@ -140,34 +126,6 @@ namespace UnityEngine
 				}
 			}
 			_behaviours.RemoveAll(b => b._destroyed);
-
-			// Each coroutine takes at most one step a frame; one that waits resumes in the same frame
-			// as the routine it waits for ends.
-			bool progress = true;
-			while(progress)
-			{
-				progress = false;
-				foreach(Coroutine coroutine in new List<Coroutine>(_coroutines))
-				{
-					if(coroutine._done || coroutine._startFrame >= Time.frameCount || coroutine._steppedFrame == Time.frameCount)
-					{
-						continue;
-					}
-					if(coroutine._owner._destroyed)
-					{
-						coroutine._done = true;
-						continue;
-					}
-					if(coroutine._waitingFor != null && !coroutine._waitingFor._done)
-					{
-						continue;
-					}
-					coroutine._steppedFrame = Time.frameCount;
-					AdvanceCoroutine(coroutine);
-					progress = true;
-				}
-			}
-			_coroutines.RemoveAll(c => c._done);
 		}
 
 		/// <summary>Runs round(seconds * fps) frames of 1 / fps seconds each.</summary>
@@ -240,59 +198,17 @@ namespace UnityEngine
 			Lifecycle lifecycle = GetLifecycle(behaviour.GetType());
 			behaviour._awake = CreateAction(behaviour, lifecycle.awake);
 			behaviour._update = CreateAction(behaviour, lifecycle.update);
-			behaviour._onEnable = CreateAction(behaviour, lifecycle.onEnable);
-			behaviour._onDisable = CreateAction(behaviour, lifecycle.onDisable);
+			behaviour._start = CreateAction(behaviour, lifecycle.start);
 			behaviour._onApplicationQuit = CreateAction(behaviour, lifecycle.onApplicationQuit);
 			if(lifecycle.onApplicationPause != null)
 			{
 				behaviour._onApplicationPause = (Action<bool>)Delegate.CreateDelegate(typeof(Action<bool>), behaviour, lifecycle.onApplicationPause);
 			}
-			if(lifecycle.start != null)
-			{
-				if(lifecycle.start.ReturnType == typeof(void))
-				{
-					behaviour._start = CreateAction(behaviour, lifecycle.start);
-				}
-				else if(behaviour is MonoBehaviour)
-				{
-					behaviour._startCoroutine = (Func<IEnumerator>)Delegate.CreateDelegate(typeof(Func<IEnumerator>), behaviour, lifecycle.start);
-				}
-			}
 
 			_behaviours.Add(behaviour);
-			behaviour._awakened = true;
 			if(behaviour._awake != null)
 			{
 				behaviour._awake();
-			}
-			if(!behaviour._destroyed && behaviour.enabled && behaviour._onEnable != null)
-			{
-				behaviour._onEnable();
-			}
-		}
-
-		internal static void AddCoroutine(Coroutine coroutine)
-		{
-			_coroutines.Add(coroutine);
-		}
-
-		/// <summary>Runs the routine to its next yield and notes what it waits for.</summary>
-		internal static void AdvanceCoroutine(Coroutine coroutine)
-		{
-			coroutine._waitingFor = null;
-			if(!coroutine._routine.MoveNext())
-			{
-				coroutine._done = true;
-				return;
-			}
-			object current = coroutine._routine.Current;
-			if(current is Coroutine)
-			{
-				coroutine._waitingFor = (Coroutine)current;
-			}
-			else if(current is IEnumerator)
-			{
-				coroutine._waitingFor = coroutine._owner.StartCoroutine((IEnumerator)current);
 			}
 		}
 
@@ -356,8 +272,6 @@ namespace UnityEngine
 				lifecycle.awake = FindMethod(type, "Awake", Type.EmptyTypes);
 				lifecycle.start = FindMethod(type, "Start", Type.EmptyTypes);
 				lifecycle.update = FindMethod(type, "Update", Type.EmptyTypes);
-				lifecycle.onEnable = FindMethod(type, "OnEnable", Type.EmptyTypes);
-				lifecycle.onDisable = FindMethod(type, "OnDisable", Type.EmptyTypes);
 				lifecycle.onApplicationPause = FindMethod(type, "OnApplicationPause", new Type[] { typeof(bool) });
 				lifecycle.onApplicationQuit = FindMethod(type, "OnApplicationQuit", Type.EmptyTypes);
 				_lifecycles[type] = lifecycle;
@@ -365,15 +279,14 @@ namespace UnityEngine
 			return lifecycle;
 		}
 
-		// The most derived declaration at any visibility, returning void (or IEnumerator for Start).
+		// The most derived declaration at any visibility, returning void.
 		private static MethodInfo FindMethod(Type type, string name, Type[] parameters)
 		{
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			for(Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour); t = t.BaseType)
 			{
 				MethodInfo method = t.GetMethod(name, flags, null, parameters, null);
-				if(method != null && !method.IsAbstract && !method.ContainsGenericParameters
-					&& (method.ReturnType == typeof(void) || (name == "Start" && method.ReturnType == typeof(IEnumerator))))
+				if(method != null && !method.IsAbstract && !method.ContainsGenericParameters && method.ReturnType == typeof(void))
 				{
 					return method;
 				}

@@ -13,13 +13,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
-		Escape = 27,
-		Space = 32,
-		Menu = 319
+		Escape = 27
 	}
 
 	public struct Touch
@@ -40,11 +34,6 @@ namespace UnityEngine
 		public static int touchCount
 		{
 			get { return _touches.Length; }
-		}
-
-		public static Touch[] touches
-		{
-			get { return (Touch[])_touches.Clone(); }
 		}
 
 		public static Touch GetTouch(int index)

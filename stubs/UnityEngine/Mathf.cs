@@ -55,12 +55,6 @@ namespace UnityEngine
 			return Clamp(value, 0f, 1f);
 		}
 
-		/// <summary>a + (b - a) * t with t clamped to 0..1.</summary>
-		public static float Lerp(float a, float b, float t)
-		{
-			return a + (b - a) * Clamp01(t);
-		}
-
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		// Rounds halves to the even number, as System.Math.Round does.

@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine's media types: UnityEngine.Texture, Texture2D, AudioClip, AudioSource,
-// AudioListener and WWW. Nothing is drawn, played or downloaded; they hold what is named on them.
-using System.IO;
-
+// AudioListener and WWW. Nothing is drawn, played or downloaded.
 namespace UnityEngine
 {
 	public class Texture : Object
@@ -14,12 +12,6 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		internal AudioClip(string name)
-		{
-			this.name = name;
-		}
-
-		/// <summary>Clips are whole as soon as they exist.</summary>
 		public bool isReadyToPlay
 		{
 			get { return true; }
@@ -36,30 +28,18 @@ namespace UnityEngine
 
 	public class WWW
 	{
-		private string _url;
-		private AudioClip _audioClip;
-
 		public WWW(string url)
 		{
-			_url = url;
 		}
 
-		/// <summary>A clip named after the address's file.</summary>
 		public AudioClip audioClip
 		{
-			get
-			{
-				if(_audioClip == null)
-				{
-					_audioClip = new AudioClip(Path.GetFileName(_url));
-				}
-				return _audioClip;
-			}
+			get { return null; }
 		}
 
 		public AudioClip GetAudioClip(bool threeD)
 		{
-			return audioClip;
+			return null;
 		}
 	}
 }

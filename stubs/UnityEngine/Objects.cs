@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's object model: UnityEngine.Object, GameObject, Component, Behaviour,
 // MonoBehaviour and Coroutine. Behaviours run in EngineHost's frame loop; their lifecycle methods
-// (Awake, Start, Update, OnEnable, OnDisable, OnApplicationPause, OnApplicationQuit) are found by
-// name, at any visibility, as the engine does.
+// (Awake, Start, Update, OnApplicationPause, OnApplicationQuit) are found by name, at any
+// visibility, as the engine does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -74,12 +74,7 @@ namespace UnityEngine
 			EngineHost.AddGameObject(this);
 		}
 
-		public GameObject gameObject
-		{
-			get { return this; }
-		}
-
-		/// <summary>Creates the component; a behaviour gets Awake and OnEnable at once, Start before its first Update.</summary>
+		/// <summary>Creates the component; a behaviour gets Awake at once, Start before its first Update.</summary>
 		public T AddComponent<T>() where T : Component
 		{
 			T component;
@@ -100,18 +95,6 @@ namespace UnityEngine
 				EngineHost.AddBehaviour(behaviour);
 			}
 			return component;
-		}
-
-		public T GetComponent<T>()
-		{
-			foreach(Component component in _components)
-			{
-				if(!component._destroyed && component is T)
-				{
-					return (T)(object)component;
-				}
-			}
-			return default(T);
 		}
 
 		/// <summary>Marks the object and its components destroyed with no callbacks (EngineHost.Reset).</summary>
@@ -150,89 +133,29 @@ namespace UnityEngine
 				}
 			}
 		}
-
-		public T GetComponent<T>()
-		{
-			return _gameObject is null ? default(T) : _gameObject.GetComponent<T>();
-		}
 	}
 
 	public class Behaviour : Component
 	{
-		private bool _enabled = true;
-
 		// Set by EngineHost when the behaviour is added.
-		internal bool _awakened;
 		internal bool _started;
 		internal Action _awake;
 		internal Action _start;
-		internal Func<IEnumerator> _startCoroutine;
 		internal Action _update;
-		internal Action _onEnable;
-		internal Action _onDisable;
 		internal Action<bool> _onApplicationPause;
 		internal Action _onApplicationQuit;
-
-		/// <summary>A disabled behaviour gets no Start or Update; switching calls OnEnable or OnDisable.</summary>
-		public bool enabled
-		{
-			get { return _enabled; }
-			set
-			{
-				if(_enabled == value)
-				{
-					return;
-				}
-				_enabled = value;
-				if(!_awakened || _destroyed)
-				{
-					return;
-				}
-				Action hook = value ? _onEnable : _onDisable;
-				if(hook != null)
-				{
-					hook();
-				}
-			}
-		}
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
-		/// <summary>
-		/// Runs the routine to its first yield now, then one step a frame after the behaviours' Updates.
-		/// Yielding anything waits one frame; yielding a Coroutine or an IEnumerator waits until it ends.
-		/// </summary>
+		/// <summary>No coroutine of the game runs here: the routine is not started.</summary>
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			if(routine == null)
-			{
-				throw new ArgumentNullException("routine");
-			}
-			Coroutine coroutine = new Coroutine(this, routine);
-			EngineHost.AdvanceCoroutine(coroutine);
-			if(!coroutine._done)
-			{
-				EngineHost.AddCoroutine(coroutine);
-			}
-			return coroutine;
+			return null;
 		}
 	}
 
 	public sealed class Coroutine
 	{
-		internal MonoBehaviour _owner;
-		internal IEnumerator _routine;
-		internal int _startFrame;
-		internal int _steppedFrame = -1;
-		internal bool _done;
-		internal Coroutine _waitingFor;
-
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
-		{
-			_owner = owner;
-			_routine = routine;
-			_startFrame = Time.frameCount;
-		}
 	}
 }

@@ -30,11 +30,6 @@ namespace UnityEngine
 				return result.Length > 0 && result[0] == '\uFEFF' ? result.Substring(1) : result;
 			}
 		}
-
-		public override string ToString()
-		{
-			return text;
-		}
 	}
 
 	public static class Resources
@@ -47,7 +42,7 @@ namespace UnityEngine
 		/// <summary>Only text assets exist here: any file Resources/path.* (the first by name); null where there is none.</summary>
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			if(systemTypeInstance != typeof(TextAsset) && systemTypeInstance != typeof(Object))
+			if(systemTypeInstance != typeof(TextAsset))
 			{
 				return null;
 			}
