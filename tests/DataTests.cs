@@ -226,7 +226,9 @@ public class DataTests
 			// as "some are left to unlock", whether Ninja is unlocked or not.
 			for (int unlocked = 1; unlocked < 32; unlocked++)
 			{
-				characters.GetCharInfo("Ninja").unlocked = unlocked % 2 == 0;
+				bool ninja = unlocked % 2 == 0;
+				characters.GetCharInfo("Ninja").unlocked = ninja;
+				Assert.Equal(unlocked + (ninja ? 1 : 0), characters.CountUnlockedCharacters());
 				Assert.Equal(32 - unlocked, characters.CountCharactersLeftToUnlock());
 				Assert.True(characters.CountUnlockedCharacters() < characters.CountUnlockableCharacters());
 
