@@ -287,7 +287,7 @@ public class ButtonExtra : FButtonScale
 			if (frame != _currentFrame)
 			{
 				_currentFrame = frame;
-				_badge.element = (_currentFrame == 0) ? _animationFrame2 : _animationFrame1;
+				_badge.element = (_currentFrame == 0) ? _animationFrame1 : _animationFrame2;
 			}
 		}
 

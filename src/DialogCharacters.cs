@@ -138,7 +138,7 @@ public class DialogCharacters : Dialog, FCapturedTouchableInterface, FSingleTouc
 		_dialog.MoveToBack();
 
 		// Scrolling is set up only when the dialog is taller than the screen. Otherwise _scroller
-		// stays null, and no touch or update handlers are registered.
+		// stays null, and Update and the touch handlers skip the scrolling.
 		if(_dialog.height > Futile.screen.height)
 		{
 			// The bounds let the dialog's top and bottom edges each reach GUI_SPACING*2 inside the
@@ -371,13 +371,8 @@ public class DialogCharacters : Dialog, FCapturedTouchableInterface, FSingleTouc
 	
 	public override void HandleAddedToStage()
 	{
-		// Touch and Update are registered only when a scroller exists, because Update and the
-		// touch handlers dereference _scroller.
-		if(_scroller != null)
-		{
-			EnableSingleTouch();
-			ListenForUpdate(Update);
-		}
+		EnableSingleTouch();
+		ListenForUpdate(Update);
 		
 		_buttonClose.SignalRelease += HandleButtonRelease;
 		_buttonRandom.SignalRelease += HandleButtonRelease;
@@ -398,9 +393,9 @@ public class DialogCharacters : Dialog, FCapturedTouchableInterface, FSingleTouc
 				// The scroll position is stored in the static field so the next instance of the
 				// dialog reopens at the same spot.
 				_lastScrollPosition = this._scroller.GetPos();
-				DisableSingleTouch();
-				RemoveListenForUpdate();
 			}
+			DisableSingleTouch();
+			RemoveListenForUpdate();
 			
 			// This class has no HandleRemovedFromStage override, so the handlers are detached here
 			// when the dialog closes.
@@ -458,8 +453,7 @@ public class DialogCharacters : Dialog, FCapturedTouchableInterface, FSingleTouc
 	}
 	
 	/// <summary>
-	/// This runs only when a scroller exists. Escape is the Android back key, and here it acts like
-	/// the close button.
+	/// Escape is the Android back key, and here it acts like the close button.
 	/// </summary>
 	public void Update()
 	{
@@ -468,11 +462,11 @@ public class DialogCharacters : Dialog, FCapturedTouchableInterface, FSingleTouc
 			HandleButtonRelease(_buttonClose);
 		}
 	
-		this._scroller.Update();
+		if(_scroller != null) this._scroller.Update();
 		
 		this.x = 0;
 		// The whole dialog moves opposite to the scroll position.
-		this.y = -this._scroller.GetPos();
+		if(_scroller != null) this.y = -this._scroller.GetPos();
 		
 		// The close button, header and bar stick to the top of the screen while scrolling, but
 		// never rise above their resting height.
@@ -507,7 +501,7 @@ public class DialogCharacters : Dialog, FCapturedTouchableInterface, FSingleTouc
 	
 	public bool HandleSingleTouchBegan(FTouch touch)
 	{
-		this._scroller.BeginDrag(touch.position.y);
+		if(_scroller != null) this._scroller.BeginDrag(touch.position.y);
 		_scrollStartY = touch.position.y;
 		
 		return true;
@@ -515,12 +509,12 @@ public class DialogCharacters : Dialog, FCapturedTouchableInterface, FSingleTouc
 	
 	public void HandleSingleTouchMoved(FTouch touch)
 	{
-		this._scroller.UpdateDrag(touch.position.y);
+		if(_scroller != null) this._scroller.UpdateDrag(touch.position.y);
 	}
 	
 	public void HandleSingleTouchEnded(FTouch touch)
 	{
-		this._scroller.EndDrag(touch.position.y);
+		if(_scroller != null) this._scroller.EndDrag(touch.position.y);
 		
 		// A touch that moved less than 10 units counts as a tap; anything longer is treated as a
 		// scroll. The tapped tile is found with a local-space bounds test.

@@ -19,6 +19,7 @@ public class DialogUnlock : Dialog {
 	private Player _player;
 	private Rope _rope;
 	private FLabel _labelTapToContinue;
+	private float _labelTapToContinueScale;
 
 	private DialogUnlockStates _state = DialogUnlockStates.Idle;
 
@@ -92,6 +93,7 @@ public class DialogUnlock : Dialog {
 
 		_labelTapToContinue = new FLabel("Font", TextManager.GetInstance().GetText("TAP_TO_CONTINUE"));
 		Effects.ScaleToFitWidth(_labelTapToContinue, headerSizeFit);
+		_labelTapToContinueScale = _labelTapToContinue.scale;
 		_labelTapToContinue.color = Color.white;
 		_labelTapToContinue.alpha = 0;
 		_labelTapToContinue.y = _header.y - (_header.textRect.height * 0.5f) - (_labelTapToContinue.textRect.height * 0.5f) - Defines.GUI_SPACING;
@@ -169,7 +171,7 @@ public class DialogUnlock : Dialog {
 			// it returns to Idle.
 			SocialManager.instance.Update(SwingGameMain.time);
 			if(SocialManager.instance.state == SocialManagerStates.Idle) {
-				Go.to(_labelTapToContinue, 0.3f, new TweenConfig().floatProp("scale", 1));
+				Go.to(_labelTapToContinue, 0.3f, new TweenConfig().floatProp("scale", _labelTapToContinueScale));
 				_sharing = false;
 			}
 		}

@@ -6,14 +6,17 @@ public class FLabelWrap : FLabel
 {
 	
 	float _maxLineWidth = 1000.0f;
+	string _unwrappedText;
 	
 	public FLabelWrap(string fontName, string text, float maxLineWidth) : base(fontName, text)
 	{
+		_unwrappedText = text;
 		this.maxLineWidth = maxLineWidth;
 	}
 	
 	public FLabelWrap(string fontName, string text, float maxLineWidth, FTextParams textParams) : base (fontName, text, textParams)
 	{
+		_unwrappedText = text;
 		this.maxLineWidth = maxLineWidth;
 	}
 	
@@ -35,6 +38,7 @@ public class FLabelWrap : FLabel
 			if(_text != value)
 			{
 				_text = value;			
+				_unwrappedText = value;
 				_doesTextNeedUpdate = true;
 				// The quads have to be built from the unwrapped text before WrapText measures
 				// pieces of it.
@@ -53,7 +57,7 @@ public class FLabelWrap : FLabel
 	{
 		List<string> lines = new List<string>();
 		
-		string textToWrap = _text;
+		string textToWrap = _unwrappedText;
 		// Existing newline characters are kept as hard breaks, and each part is wrapped on its
 		// own.
 		var linesOnNewlineChar = textToWrap.Split ('\n');

@@ -556,16 +556,16 @@ public class NMMath
 	}
 
 	/// <summary>
-	/// Adding a million ranges makes negative inputs wrap to a non-negative value. Example:
-	/// Wrap(-1, 5) gives 4999999 % 5 = 4. Inputs below -range * 1000000 still come out negative.
+	/// Adding one range to the remainder makes negative inputs wrap to a non-negative value.
+	/// Example: Wrap(-1, 5) gives (-1 + 5) % 5 = 4.
 	/// </summary>
 	public static int Wrap(int input, int range)
 	{
-		return (input + range * 1000000) % range;
+		return (input % range + range) % range;
 	}
 
 	public static float Wrap(float input, float range)
 	{
-		return (input + range * 1000000.0f) % range;
+		return (input % range + range) % range;
 	}
 }

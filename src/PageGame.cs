@@ -115,8 +115,8 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
         SwingGameMain.stageGui.AddChild(_diamondsSpacer);
         // The balance fades in over 0.3 after a delay of 1.
         Go.to(_diamondsSpacer, 0.3f, new TweenConfig().setDelay(1f).floatProp("alpha", 1f, false));
-        _diamondsSpacer.x = Futile.screen.halfWidth - _diamondsSpacer.width * 0.5f - Defines.GUI_SPACING * 3f;
-        _diamondsSpacer.y = Futile.screen.halfHeight - _diamondsSpacer.height * 0.5f - Defines.GUI_SPACING * 3f;
+        _diamondsSpacer.x = Futile.screen.halfWidth - _diamondsSpacer.width * 0.5f - Defines.GUI_SPACING * 2f;
+        _diamondsSpacer.y = Futile.screen.halfHeight - _diamondsSpacer.height * 0.5f - Defines.GUI_SPACING * 2f;
         
         _cover = new FSprite("Blank");
         _cover.color = Color.black;
@@ -494,8 +494,8 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
 		AdsManager.instance.uniRatePromptAllowed = true;
 		AdsManager.instance.CreateBanner();
 
-        // UnlockPressed is re-subscribed on every game over in Action4. Removing it here keeps
-        // handlers from stacking up between rounds.
+        // UnlockPressed is re-subscribed on every game over in Action4, which first drops the
+        // previous subscription. Removing it here ends it once the unlock is done.
         if (dialog.dialogId.Equals("DialogUnlock"))
         {
             _gameOverMenu.EndUnlocking();
@@ -605,6 +605,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
 
 		_gameOverMenu.Setup(extraButtonType);
 		_gameOverMenu.Open();
+		_gameOverMenu.UnlockPressed -= GameOverMenuUnlockPressed;
 		_gameOverMenu.UnlockPressed += GameOverMenuUnlockPressed;
 
 		// The rate event is logged only when no interstitial covered the screen and the menu is

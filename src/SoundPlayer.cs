@@ -104,6 +104,7 @@ public class SoundPlayer : MonoBehaviour
 		AudioClip myAudioClip = www.audioClip;
 		// Yields the request each frame until the clip data can be played.
 		while (!myAudioClip.isReadyToPlay) {
+			if (www.error != null) yield break;
 			yield return www;			
  		}
 		AudioClip clip = www.GetAudioClip(false);

@@ -190,14 +190,14 @@ public class Stats
 	/// </summary>
 	public void ResetSessionRecord()
 	{
-		if (!skipNextSessionReset)
+		if (!_instance.skipNextSessionReset)
 		{
 			_instance.scoreSessionRecord = 0;
 			_instance.scoreSessionRecordPrevious = 0;
 		}
 
 		// The flag skips a single reset and is cleared either way.
-		skipNextSessionReset = false;
+		_instance.skipNextSessionReset = false;
 	}
 	
 	/// <summary>

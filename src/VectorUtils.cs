@@ -53,8 +53,13 @@ public static class VectorUtils {
 		
 		// The denominator is zero, the lines are parallel
 		if(denom == 0.0f) {
-			// On this path S and T are returned undivided, and one of them is zero.
+			// On one line: S is the point of CD nearest A, measured along AB, and T the same point
+			// along CD, so both lie in 0..1 only when the segments overlap.
 			if(S == 0.0f || T == 0.0f) {
+				float sC = -(e * a + f * b) / (a * a + b * b);
+				float sD = sC + (c * a + d * b) / (a * a + b * b);
+				S = Mathf.Clamp(0.0f, Mathf.Min(sC, sD), Mathf.Max(sC, sD));
+				T = (S - sC) / (sD - sC);
 				return true;
 			}
 			return false;

@@ -122,6 +122,13 @@ public class DataTests
 			EngineHost.Pause(false);
 			Assert.Equal(0, Stats.instance.scoreSessionRecord);
 
+			// A share just before the app closed keeps the session record over one start.
+			Stats.instance.scoreSessionRecord = 5;
+			Stats.instance.skipNextSessionReset = true;
+			game.Restart();
+			Assert.Equal(5, Stats.instance.scoreSessionRecord);
+			Assert.False(Stats.instance.skipNextSessionReset);
+
 			Stats.instance.lastPlayedDate = DateTime.Today.AddDays(-1);
 			Stats.instance.Save();
 			game.Restart();
@@ -150,6 +157,17 @@ public class DataTests
 
 			Assert.True(CharacterData.instance.GetCharInfo("Ninja").unlocked);
 			Assert.Equal("Rookie", Settings.instance.activeCharacter);
+
+			// On a screen taller than the dialog nothing scrolls, and taps and the back key still work.
+			EngineHost.Quit();
+			game.Start(3000);
+			game.Wait(1);
+			game.TapOn("Button_Characters", 1);
+			game.TapOn("Characters/Ninja", 1);
+			Assert.Equal("Ninja", Settings.instance.activeCharacter);
+			game.Back();
+			game.Wait(1);
+			Assert.False(game.Shows("Unlocked: 2/33"));
 		}
 	}
 

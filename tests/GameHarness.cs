@@ -31,14 +31,14 @@ public class GameHarness : IDisposable
 	}
 
 	/// <summary>
-	/// A new start of the app on the same save folder: the singletons are forgotten, as in a new
-	/// process, and SwingGameMain is created again.
+	/// A new start of the app on the same save folder, on a screen 640 wide: the singletons are
+	/// forgotten, as in a new process, and SwingGameMain is created again.
 	/// </summary>
-	public GameHarness Start()
+	public GameHarness Start(int screenHeight = 960)
 	{
 		ForgetSingletons();
 		EngineHost.Reset(dataFolder);
-		EngineHost.SetScreen(640, 960);
+		EngineHost.SetScreen(640, screenHeight);
 		new GameObject("Main").AddComponent<SwingGameMain>();
 		EngineHost.Step(FrameTime);
 		return this;
@@ -65,13 +65,13 @@ public class GameHarness : IDisposable
 
 	public void Down(float x, float y)
 	{
-		EngineHost.FingerDown(new Vector2(x + 320, y + 480));
+		EngineHost.FingerDown(new Vector2(x + 320, y + UnityEngine.Screen.height * 0.5f));
 		EngineHost.Step(FrameTime);
 	}
 
 	public void Up(float x, float y)
 	{
-		EngineHost.FingerUp(new Vector2(x + 320, y + 480));
+		EngineHost.FingerUp(new Vector2(x + 320, y + UnityEngine.Screen.height * 0.5f));
 		EngineHost.Step(FrameTime);
 	}
 

@@ -124,6 +124,8 @@ public class LibraryTests
 			Assert.Equal("aa\nbb cc\ndd", label.text);
 			label.maxLineWidth = 48;
 			Assert.Equal("aa\nbb\ncc\ndd", label.text);
+			label.maxLineWidth = 200;
+			Assert.Equal("aa\nbb cc dd", label.text);
 			// A first word that fits alone starts its line, with no empty line before it.
 			Assert.Equal("ab\ncd", new FLabelWrap("Font", "ab cd", 40).text);
 		}
@@ -198,6 +200,8 @@ public class LibraryTests
 		Assert.Equal(4, NMMath.Wrap(-6, 5));
 		Assert.Equal(2, NMMath.Wrap(7, 5));
 		Near(1.5f, NMMath.Wrap(-0.5f, 2f));
+		Assert.Equal(1000, NMMath.Wrap(6000, 5000));
+		Near(0.5f, NMMath.Wrap(360.5f, 360f));
 	}
 
 	[Fact]
@@ -263,6 +267,8 @@ public class LibraryTests
 		Assert.False(VectorUtils.SegmentsIntersect(o, x1, new Vector2(2, -1), new Vector2(2, 1)));
 		Assert.False(VectorUtils.SegmentsIntersect(new Vector2(2, -1), new Vector2(2, 1), o, x1));
 		Assert.False(VectorUtils.SegmentsIntersect(o, x1, new Vector2(0, 1), new Vector2(1, 1)));
+		Assert.False(VectorUtils.SegmentsIntersect(o, x1, new Vector2(2, 0), new Vector2(3, 0)));
+		Assert.True(VectorUtils.SegmentsIntersect(o, new Vector2(2, 0), new Vector2(3, 0), x1));
 
 		bool valid;
 		Assert.Equal(new Vector2(3, 3), VectorUtils.LinesIntersectPoint(o, new Vector2(1, 1), new Vector2(3, 0), new Vector2(3, 2), out valid));

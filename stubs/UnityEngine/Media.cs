@@ -37,6 +37,11 @@ namespace UnityEngine
 			get { return null; }
 		}
 
+		public string error
+		{
+			get { return null; }
+		}
+
 		public AudioClip GetAudioClip(bool threeD)
 		{
 			return null;
