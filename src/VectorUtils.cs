@@ -56,8 +56,9 @@ public static class VectorUtils {
 			// On one line: S is the point of CD nearest A, measured along AB, and T the same point
 			// along CD, so both lie in 0..1 only when the segments overlap.
 			if(S == 0.0f || T == 0.0f) {
-				float sC = -(e * a + f * b) / (a * a + b * b);
-				float sD = sC + (c * a + d * b) / (a * a + b * b);
+				float lengthSquared = a * a + b * b;
+				float sC = -(e * a + f * b) / lengthSquared;
+				float sD = sC + (c * a + d * b) / lengthSquared;
 				S = Mathf.Clamp(0.0f, Mathf.Min(sC, sD), Mathf.Max(sC, sD));
 				T = (S - sC) / (sD - sC);
 				return true;
