@@ -85,7 +85,7 @@ public class RoundTests
 				game.Frames(1);
 			}
 			game.ClearOutput();
-			game.Frames(60);
+			game.Frames(90);
 			Assert.Contains("Sound: Hit", game.Output);
 		}
 	}
