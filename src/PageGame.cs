@@ -71,18 +71,16 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
     //--------PUBLIC FUNCTIONS-------
     public PageGame() : base(PageTypes.GamePage)
     {
-        // The sizes 8 and 6 match GamePageStates.nrOfStates and GamePageEvents.nrOfEvents, so
-        // every state and event constant indexes inside the table.
-        _stateMachine = new StateMachine(8, 6);
-        _stateMachine.AddEventHandler(GamePageStates.Idle, GamePageEvents.Touch, Action1);
-        _stateMachine.AddEventHandler(GamePageStates.Starting, GamePageEvents.Done, Action2);
-        _stateMachine.AddEventHandler(GamePageStates.Playing, GamePageEvents.Game_Over, Action3);
-        _stateMachine.AddEventHandler(GamePageStates.GameOver, GamePageEvents.Replay, Action5);
-        _stateMachine.AddEventHandler(GamePageEvents.Home, GamePageStates.GameOver, Action8);
-        _stateMachine.AddEventHandler(GamePageStates.Starting, GamePageEvents.Home, Action4);
-        _stateMachine.AddEventHandler(GamePageEvents.Share, GamePageStates.GameOver, Action6);
-        _stateMachine.AddEventHandler(GamePageEvents.Done, GamePageStates.Sharing, Action7);
-        _stateMachine.AddEventHandler(GamePageEvents.Done, GamePageStates.GoHome, Action9);
+        _stateMachine = new StateMachine(GamePageStates.nrOfStates, GamePageEvents.nrOfEvents);
+        _stateMachine.AddEventHandler(GamePageEvents.Touch, GamePageStates.Idle, StartFromIdle);
+        _stateMachine.AddEventHandler(GamePageEvents.Done, GamePageStates.Starting, BeginPlaying);
+        _stateMachine.AddEventHandler(GamePageEvents.Game_Over, GamePageStates.Playing, EndRound);
+        _stateMachine.AddEventHandler(GamePageEvents.Replay, GamePageStates.GameOver, Replay);
+        _stateMachine.AddEventHandler(GamePageEvents.Home, GamePageStates.GameOver, StartGoingHome);
+        _stateMachine.AddEventHandler(GamePageEvents.Done, GamePageStates.Ending, ShowGameOverMenu);
+        _stateMachine.AddEventHandler(GamePageEvents.Share, GamePageStates.GameOver, StartSharing);
+        _stateMachine.AddEventHandler(GamePageEvents.Done, GamePageStates.Sharing, EndSharing);
+        _stateMachine.AddEventHandler(GamePageEvents.Done, GamePageStates.GoHome, FinishGoingHome);
 
 
         // Background
@@ -410,7 +408,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
         Stats.instance.unlockButtonNeeded = false;
         Stats.instance.Save();
 
-        // gamesPlayed is already incremented in Action3 before this runs. So the first game gives
+        // gamesPlayed is already incremented in EndRound before this runs. So the first game gives
         // 1, and the 17th and 34th games set the flag.
         if (((Stats.instance.gamesPlayed) % 17) == 0)
         {
@@ -494,7 +492,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
 		AdsManager.instance.uniRatePromptAllowed = true;
 		AdsManager.instance.CreateBanner();
 
-        // UnlockPressed is re-subscribed on every game over in Action4, which first drops the
+        // UnlockPressed is re-subscribed on every game over in ShowGameOverMenu, which first drops the
         // previous subscription. Removing it here ends it once the unlock is done.
         if (dialog.dialogId.Equals("DialogUnlock"))
         {
@@ -527,14 +525,14 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
         }
     }
 
-    private void Action1()
+    private void StartFromIdle()
     {
         TelbetorCrossSell.SetAllowAd(false);
         
         StartNewGame();
     }
 
-    private void Action2()
+    private void BeginPlaying()
     {
         _cover.RemoveFromContainer();
 
@@ -551,7 +549,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
         _progress = 0f;
     }
 
-    private void Action3()
+    private void EndRound()
     {
         Stats.instance.gamesPlayed++;
         Stats.instance.nextIncentivizedAdCount--;
@@ -575,7 +573,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
         _progress = 0f;
     }
 
-    private void Action4()
+    private void ShowGameOverMenu()
     {
 		LocalAchievements.instance.Check(false);
 
@@ -654,12 +652,12 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
 		_progress = 0f;
     }
 
-    private void Action5()
+    private void Replay()
     {
         StartNewGame();
     }
 
-    private void Action6()
+    private void StartSharing()
     {
         // Set before sharing so leaving the app to share does not reset the session.
         Stats.instance.skipNextSessionReset = true;
@@ -672,14 +670,14 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
         _stateMachine.state = GamePageStates.Sharing;
     }
 
-    private void Action7()
+    private void EndSharing()
     {
         _gameOverMenu.EndSharing();
 
         _stateMachine.state = GamePageStates.GameOver;
     }
 
-    private void Action8()
+    private void StartGoingHome()
     {
         _cover.alpha = 0f;
         SwingGameMain.stageTransition.AddChild(_cover);
@@ -689,7 +687,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
     }
 
 
-    private void Action9()
+    private void FinishGoingHome()
     {
         _cover.RemoveFromContainer();
         _stateMachine.state = GamePageStates.Idle;
@@ -764,7 +762,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
                     SwingGameMain.stageGame.alpha = 1f;
                 }
 
-                // Done leads to Action2, which removes the cover and switches to Playing.
+                // Done leads to BeginPlaying, which removes the cover and switches to Playing.
                 if (_progress >= 1f)
                 {
                     _stateMachine.HandleEvent(GamePageEvents.Done);
@@ -845,7 +843,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
             case GamePageStates.Sharing:
 
                 SocialManager.instance.Update(SwingGameMain.time);
-                // Sharing stays in this state until the social manager reports Done. Action7 then
+                // Sharing stays in this state until the social manager reports Done. EndSharing then
                 // returns to GameOver.
                 if (SocialManager.instance.state == SocialManagerStates.Done)
                 {
