@@ -98,7 +98,7 @@ public class ButtonExtra : FButtonScale
 					FSpacer spacer = new FSpacer(FSpacerType.Horizontal, false);
 					spacer.spacing = Defines.GUI_SPACING;
 
-					_text = new FLabel("Font", "" + 100);
+					_text = new FLabel("Font", "" + Defines.DIAMONDS_PER_CHARACTER);
 					spacer.AddChild(_text);
 
 					FSprite diamond = new FSprite("Diamond");

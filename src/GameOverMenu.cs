@@ -444,7 +444,7 @@ public class GameOverMenu : FContainer {
 	
 	public void UpdateToGoText() {
 		// The shown target is fixed at 100.
-		_buttonToGo.UpdateText(string.Empty + Stats.instance.diamondsBalance + "/" + 100);
+		_buttonToGo.UpdateText(string.Empty + Stats.instance.diamondsBalance + "/" + Defines.DIAMONDS_PER_CHARACTER);
 	}
 	
 	public void GiveVideoGift() {
@@ -453,7 +453,7 @@ public class GameOverMenu : FContainer {
 		_activeButtonExtraX = _activeButtonExtra.x;
 		_activeButtonExtraY = _activeButtonExtra.y;
 		
-		int giftAmount = 20;
+		int giftAmount = Defines.DIAMONDS_PER_VIDEO;
 		Stats.instance.diamondsBalance += giftAmount;
 		Stats.instance.Save();
 		
@@ -476,7 +476,7 @@ public class GameOverMenu : FContainer {
 		Stats.instance.lastToGoDisplayedAt = Stats.instance.diamondsBalance;
 		
 		// 100 diamonds is the same threshold shown on the to-go button as balance/100.
-		if(Stats.instance.diamondsBalance >= 100) {
+		if(Stats.instance.diamondsBalance >= Defines.DIAMONDS_PER_CHARACTER) {
 			Stats.instance.unlockButtonNeeded = true;
 		}
 	}
@@ -568,7 +568,7 @@ public class GameOverMenu : FContainer {
 				
 				Stats.instance.lastToGoDisplayedAt = Stats.instance.diamondsBalance;
 				
-				if(Stats.instance.diamondsBalance >= 100) {
+				if(Stats.instance.diamondsBalance >= Defines.DIAMONDS_PER_CHARACTER) {
 					Stats.instance.unlockButtonNeeded = true;
 				}
 				

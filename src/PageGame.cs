@@ -313,7 +313,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
             _dialog.DialogClosed += HandleDialogClosed;
 
             // An unlock costs 100 diamonds. The balance is clamped at 0 so it never goes negative.
-            Stats.instance.diamondsBalance -= 100;
+            Stats.instance.diamondsBalance -= Defines.DIAMONDS_PER_CHARACTER;
             if (Stats.instance.diamondsBalance < 0)
             {
                 Stats.instance.diamondsBalance = 0;
@@ -342,7 +342,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
         // characters are still locked. It also needs the tens digit to have risen since it was
         // last shown. For example, 37 was shown last (3) and the balance is now 42 (4), so the
         // hint shows. From 42 down to 38, nothing shows.
-        if (Stats.instance.diamondsBalance > 0 && Stats.instance.diamondsBalance < 100 && CharacterData.instance.CountUnlockedCharacters() < CharacterData.instance.CountUnlockableCharacters())
+        if (Stats.instance.diamondsBalance > 0 && Stats.instance.diamondsBalance < Defines.DIAMONDS_PER_CHARACTER && CharacterData.instance.CountUnlockedCharacters() < CharacterData.instance.CountUnlockableCharacters())
         {
             int oldToGo = (int)(Stats.instance.lastToGoDisplayedAt * 0.1f);
             int newToGo = (int)(Stats.instance.diamondsBalance * 0.1f);
@@ -386,7 +386,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
             }
         }
 
-        if (extraButtonType == GameOverExtraButtons.None && Stats.instance.diamondsBalance >= 100 && CharacterData.instance.CountCharactersLeftToUnlock() > 0)
+        if (extraButtonType == GameOverExtraButtons.None && Stats.instance.diamondsBalance >= Defines.DIAMONDS_PER_CHARACTER && CharacterData.instance.CountCharactersLeftToUnlock() > 0)
         {
             extraButtonType = GameOverExtraButtons.Unlock;
         }
@@ -394,9 +394,9 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
         // Unlock is forced when this round took the balance across 100. For example, a balance of
         // 110 with 15 collected this game means it was 95 before. It is also forced when the
         // unlockButtonNeeded flag asks for it, overriding any earlier choice.
-        if (Stats.instance.diamondsBalance >= 100)
+        if (Stats.instance.diamondsBalance >= Defines.DIAMONDS_PER_CHARACTER)
         {
-            if ((Stats.instance.diamondsBalance - Stats.instance.diamondsCollectedGame) < 100 || Stats.instance.unlockButtonNeeded)
+            if ((Stats.instance.diamondsBalance - Stats.instance.diamondsCollectedGame) < Defines.DIAMONDS_PER_CHARACTER || Stats.instance.unlockButtonNeeded)
             {
                 if (CharacterData.instance.CountCharactersLeftToUnlock() > 0)
                 {
@@ -508,7 +508,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
         {
             if (dialog.lastPressedButtonData.Equals("Unlock"))
             {
-                if (Stats.instance.diamondsBalance >= 100 && CharacterData.instance.CountCharactersLeftToUnlock() > 0)
+                if (Stats.instance.diamondsBalance >= Defines.DIAMONDS_PER_CHARACTER && CharacterData.instance.CountCharactersLeftToUnlock() > 0)
                 {
                     showUnlockAnyway = true;
                 }
@@ -629,7 +629,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
 		{
 			if (extraButtonType == GameOverExtraButtons.Unlock)
 			{
-				if (Stats.instance.diamondsBalance >= 100 && CharacterData.instance.CountCharactersLeftToUnlock() > 0)
+				if (Stats.instance.diamondsBalance >= Defines.DIAMONDS_PER_CHARACTER && CharacterData.instance.CountCharactersLeftToUnlock() > 0)
 				{
 					if (Stats.instance.ignoredUnlockButtons >= minLockedCharToAppear)
 					{
