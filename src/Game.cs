@@ -65,9 +65,6 @@ public class Game : FContainer
 
 		FAtlasElement platformTopElem = Futile.atlasManager.GetElementWithName("Platform_Top");
 
-		// Unused. Only the scale below, which fits widthInTopElements top pieces across the
-		// screen, affects layout.
-		float gameScale = Futile.screen.width / (platformTopElem.sourceRect.width);
 		// With widthInTopElements at 21, the screen width equals 21 platform tops in game units,
 		// so GAME_WIDTH is 21 * topWidth whatever the device resolution.
 		Defines.GAME_SCALE = Futile.screen.width / (platformTopElem.sourceRect.width * widthInTopElements);
@@ -155,7 +152,7 @@ public class Game : FContainer
 		_oldPlatforms.Add(platform2);
 		// Sum of widths of platforms kept behind the player. Roping compares against it to detect
 		// walking off the back, and AddNewPlatform uses it to cull the leftmost one.
-		_olfPlatformsTotalWidth = platform2.width;
+		_oldPlatformsTotalWidth = platform2.width;
 		
 		_playerPlatform = platform;
 		_lastPlatform = platform;
@@ -167,7 +164,7 @@ public class Game : FContainer
 		_player.Reset(charInfo, 0.9f);
 		_player.x = platform.x + platform.width * 0.5f - _player.width * 0.5f;
 		_player.y = platform.y;
-		_rope.color = new UnityEngine.Color(charInfo.r, charInfo.g, charInfo.b);
+		_rope.color = new Color(charInfo.r, charInfo.g, charInfo.b);
 		
 		// Counts the two starting platforms. Several rules in AddNewPlatform check for exactly 2
 		// (the first generated platform) or 3 (the tutorial's first jump).
@@ -290,7 +287,7 @@ public class Game : FContainer
 		
 		SoundPlayer.instance.PlaySound("Whoosh");
 		
-		_decentStarted = false;
+		_descentStarted = false;
 		_state = GameStates.Swinging;
 	}
 	
@@ -334,12 +331,11 @@ public class Game : FContainer
 	/// </summary>
 	private void AddNewPlatform()
 	{
-		Platform _oldLastPlatform = _lastPlatform;
 		_lastPlatform.HideLeftInset(false);
 		_lastPlatform.ShiftTops();
 		
 		_oldPlatforms.Add(_lastPlatform);
-		_olfPlatformsTotalWidth += _lastPlatform.width;
+		_oldPlatformsTotalWidth += _lastPlatform.width;
 		
 		float ox = _lastPlatform.x + _lastPlatform.width * 0.5f;
 		float oy = _lastPlatform.y;
@@ -534,9 +530,9 @@ public class Game : FContainer
 		
 		// Removes at most one platform per call, and only while the others alone still span the
 		// game width. This keeps the backdrop wide enough to fill the screen.
-		if (_oldPlatforms.Count > 0 && _olfPlatformsTotalWidth - _oldPlatforms[0].width > Defines.GAME_WIDTH) {
+		if (_oldPlatforms.Count > 0 && _oldPlatformsTotalWidth - _oldPlatforms[0].width > Defines.GAME_WIDTH) {
 			Platform removedPlatform = _oldPlatforms[0];
-			_olfPlatformsTotalWidth -= removedPlatform.width;
+			_oldPlatformsTotalWidth -= removedPlatform.width;
 			
 			removedPlatform.Destroy();
 			
@@ -695,7 +691,7 @@ public class Game : FContainer
 			// The player walks left while casting. Walking past the left edge of the kept
 			// platforms ends the game.
 			_player.x -= 175.0f * time * _ropeSpeedFraction;
-			if (_player.x - (_player.width * 0.5f) < _playerPlatform.xBase + (_playerPlatform.width * 0.5f) - _olfPlatformsTotalWidth) {
+			if (_player.x - (_player.width * 0.5f) < _playerPlatform.xBase + (_playerPlatform.width * 0.5f) - _oldPlatformsTotalWidth) {
 				_player.Walkoff();
 				Stats.instance.walkedOffBackTotal++;
 				_state = GameStates.Game_Over;
@@ -839,10 +835,10 @@ public class Game : FContainer
 			}
 			
 			// Past the top of the arc (pi), the player drops behind the diamonds and front layer.
-			if (!_decentStarted && _rope.swingProgress >= Math.PI) {
+			if (!_descentStarted && _rope.swingProgress >= Math.PI) {
 				_player.RemoveFromContainer();
 				_playerLayerBack.AddChild(_player);
-				_decentStarted = true;
+				_descentStarted = true;
 			}
 			
 			// Any swing ends the tutorial. It scales out at five times the frame time and is
@@ -962,7 +958,7 @@ public class Game : FContainer
 	
 	private ParticleSystems _particleSystem;
 	private Spikes _spikes;
-	private float _olfPlatformsTotalWidth;
+	private float _oldPlatformsTotalWidth;
 	
 	private float _offsetX;
 	private float _offsetY;
@@ -980,7 +976,7 @@ public class Game : FContainer
 
 	private Player _player;
 	private Rope _rope;
-	private bool _decentStarted;
+	private bool _descentStarted;
 
 	private float _ropeSpeedFraction;
 	
