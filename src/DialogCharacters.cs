@@ -57,7 +57,7 @@ public class DialogCharacters : Dialog, FCapturedTouchableInterface, FSingleTouc
 
 		// This is the width the unlocked-count label is shrunk to fit. The character rows use
 		// their own, slightly wider limit.
-		float averageWidth = Futile.screen.width - Defines.GUI_SPACING * 8.0f;
+		float availableWidth = Futile.screen.width - Defines.GUI_SPACING * 8.0f;
 					
 		_header = Effects.CreateHeader(TextManager.GetInstance().GetText("CHARACTERS"));
 		mainSpacer.AddChild(_header);
@@ -68,7 +68,7 @@ public class DialogCharacters : Dialog, FCapturedTouchableInterface, FSingleTouc
 		_labelUnlocked = new FLabel("Font", unlockedText);
 		_labelUnlocked.scale = 0.8f;
 		_labelUnlocked.color = Defines.TEXT_COLOR;
-		Effects.ScaleToFitWidth(_labelUnlocked, averageWidth);
+		Effects.ScaleToFitWidth(_labelUnlocked, availableWidth);
 		mainSpacer.AddChild(_labelUnlocked);
 		
 		AddDummyToSpacer(mainSpacer, Defines.GUI_SPACING * 0.5f);
@@ -124,7 +124,7 @@ public class DialogCharacters : Dialog, FCapturedTouchableInterface, FSingleTouc
 				charRight = null;
 			}
 			
-			AddCharactersToSpacer(mainSpacer, averageWidth, charLeft, charCenter, charRight);
+			AddCharactersToSpacer(mainSpacer, availableWidth, charLeft, charCenter, charRight);
 		}
 		
 		AddDummyToSpacer(mainSpacer, Defines.GUI_SPACING * 1);
@@ -145,9 +145,7 @@ public class DialogCharacters : Dialog, FCapturedTouchableInterface, FSingleTouc
 			// screen. Example: screen height 480 and dialog height 800 give bounds of -162 and
 			// 162.
 			_scroller = new RXScroller(0, (Futile.screen.halfHeight - _dialog.height * 0.5f) - Defines.GUI_SPACING * 2.0f, -Futile.screen.halfHeight + _dialog.height * 0.5f + Defines.GUI_SPACING * 2.0f);
-			float lastScrollPosition = _lastScrollPosition;
-			lastScrollPosition = Mathf.Min(lastScrollPosition, _scroller.boundsMax);
-			_scroller.SetPos(lastScrollPosition);
+			_scroller.SetPos(Mathf.Min(_lastScrollPosition, _scroller.boundsMax));
 		}
 		
 		_headerBar = new FSprite("Blank");
@@ -302,28 +300,28 @@ public class DialogCharacters : Dialog, FCapturedTouchableInterface, FSingleTouc
 			sumWidth += view3.width;
 		}
 
-		float averageWidth = Futile.screen.width - Defines.GUI_SPACING * 6.0f;
+		float availableWidth = Futile.screen.width - Defines.GUI_SPACING * 6.0f;
 		
 		// If the row is too wide, each tile is scaled to one third of the available width.
 		// Example: screen width 480 and GUI_SPACING 10 give 420, so each tile becomes 140 wide. A
 		// 200-wide tile therefore gets scale 0.7.
-		if(sumWidth > averageWidth)
+		if(sumWidth > availableWidth)
 		{
-			float scale = averageWidth / 3.0f;
+			float tileWidth = availableWidth / 3.0f;
 			
 			if(view1 != null)
 			{
-				view1.scale = scale / view1.width;
+				view1.scale = tileWidth / view1.width;
 			}
 			
 			if(view2 != null)
 			{
-				view2.scale = scale / view2.width;
+				view2.scale = tileWidth / view2.width;
 			}
 			
 			if(view3 != null)
 			{
-				view3.scale = scale / view3.width;
+				view3.scale = tileWidth / view3.width;
 			}
 		}
 		

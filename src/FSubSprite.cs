@@ -15,8 +15,8 @@ public class FSubSprite : FSprite
 		Vector2 sourceSize = new Vector2(element.sourceSize.x * subRec.width, element.sourceSize.y * subRec.height);
 		
 		Vector2 textureSize = element.atlas.textureSize;
-		Rect uvRect = new Rect(element.uvRect.x * textureSize.x, element.uvRect.y * textureSize.y, element.uvRect.width * textureSize.x, element.uvRect.height * textureSize.y);
-		Rect sourceRectInPixels = new Rect(uvRect.x - element.sourceRect.x * Futile.resourceScale, uvRect.y - element.sourceRect.y * Futile.resourceScale, element.sourceSize.x * Futile.resourceScale, element.sourceSize.y * Futile.resourceScale);
+		Rect uvRectInPixels = new Rect(element.uvRect.x * textureSize.x, element.uvRect.y * textureSize.y, element.uvRect.width * textureSize.x, element.uvRect.height * textureSize.y);
+		Rect sourceRectInPixels = new Rect(uvRectInPixels.x - element.sourceRect.x * Futile.resourceScale, uvRectInPixels.y - element.sourceRect.y * Futile.resourceScale, element.sourceSize.x * Futile.resourceScale, element.sourceSize.y * Futile.resourceScale);
 		
 		Rect subRectInSourceRectCoordinates = new Rect(sourceRectInPixels.x + sourceRectInPixels.width * subRec.x, sourceRectInPixels.y + sourceRectInPixels.height * subRec.y, sourceRectInPixels.width * subRec.width, sourceRectInPixels.height * subRec.height);
 		Rect cropRectInTextureCoordinates = new Rect(sourceRectInPixels.x + element.sourceRect.x*Futile.resourceScale, sourceRectInPixels.y + element.sourceRect.y*Futile.resourceScale, (element.sourceRect.width * Futile.resourceScale), (element.sourceRect.height * Futile.resourceScale));

@@ -68,16 +68,16 @@ public class FreeGiftManager
 	
 	public void Save()
 	{
-		System.Text.StringBuilder characterBuilder = new System.Text.StringBuilder();
+		System.Text.StringBuilder builder = new System.Text.StringBuilder();
 
 		JsonFx.Json.JsonWriterSettings settings = new JsonFx.Json.JsonWriterSettings();
 		settings.AddTypeConverter(new DateTimeConverter());
 
-		var writer = new JsonFx.Json.JsonWriter(characterBuilder, settings);
+		var writer = new JsonFx.Json.JsonWriter(builder, settings);
 		// Writes the static instance, not necessarily this object.
 		writer.Write(_instance);
 		
-		SavedData.Save(characterBuilder.ToString(), _key);
+		SavedData.Save(builder.ToString(), _key);
 	}
 
 	public void Reset()

@@ -65,8 +65,8 @@ public class NMUtils
 	/// <summary>
 	/// Example: 1234567 becomes "1,234,567" with the current culture's separators; 0 stays "0".
 	/// </summary>
-	public static string GetFormattedValue(int distance)
+	public static string GetFormattedValue(int value)
 	{
-		return String.Format("{0:#,##0}", distance);
+		return String.Format("{0:#,##0}", value);
 	}
 }

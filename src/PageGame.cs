@@ -623,7 +623,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
 
 		// This is the number of ignored unlock buttons before the upsell pops up. For example, 2
 		// unlocked characters give 3. The value is capped at 4.
-		int minLockedCharToAppear = Mathf.Min(CharacterData.instance.CountUnlockedCharacters() + 1, 4);
+		int ignoredUnlocksBeforeUpsell = Mathf.Min(CharacterData.instance.CountUnlockedCharacters() + 1, 4);
 
 		if (_dialog == null)
 		{
@@ -631,7 +631,7 @@ public class PageGame : Page, FCapturedTouchableInterface, FSingleTouchableInter
 			{
 				if (Stats.instance.diamondsBalance >= Defines.DIAMONDS_PER_CHARACTER && CharacterData.instance.CountCharactersLeftToUnlock() > 0)
 				{
-					if (Stats.instance.ignoredUnlockButtons >= minLockedCharToAppear)
+					if (Stats.instance.ignoredUnlockButtons >= ignoredUnlocksBeforeUpsell)
 					{
 						PrepDialogOpen();
 

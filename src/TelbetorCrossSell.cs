@@ -10,12 +10,12 @@ public class TelbetorCrossSell
 
     public static string Show()
     {
-        AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 
         if (_crossSellObject == null)
             _crossSellObject = new AndroidJavaObject("com.telbetor.promotion.CrossSell");
 
-        return _crossSellObject.Call<string>("ShowCrossSell", androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"), "http://crosssell.example/iphone/pushnotification/interstitiel_android.php?app=qubes");
+        return _crossSellObject.Call<string>("ShowCrossSell", unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"), "http://crosssell.example/iphone/pushnotification/interstitiel_android.php?app=qubes");
     }
 
     public static void SetAllowAd(bool adAllowed)

@@ -75,11 +75,11 @@ public static class VectorUtils {
 	}
 
 	public static float Angle(Vector2 vector) {
-		Vector2 up = new Vector2(1, 0);
-		float angle = Vector2.Angle(vector, up);
+		Vector2 right = new Vector2(1, 0);
+		float angle = Vector2.Angle(vector, right);
 		// Vector2.Angle is unsigned (0..180). A positive cross z means the vector points below +x,
 		// so (0,-1) becomes 360-90=270.
-		if(Vector3.Cross(vector, up).z > 0) angle = 360 - angle;//atan2 of unity is in oposit way
+		if(Vector3.Cross(vector, right).z > 0) angle = 360 - angle;//atan2 of unity is in oposit way
 		return angle;
 	}
 
