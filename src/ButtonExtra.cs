@@ -21,7 +21,7 @@ public class ButtonExtra : FButtonScale
 					
 					_text = new FLabel("Font", TextManager.GetInstance().GetText("FREE"));
 					// Scales the label down to fit 70% of the button's width.
-					Effects.ScaleToFitWidth(_text, (float)this._sprite.width * 0.7f);
+					Effects.ScaleToFitWidth(_text, this._sprite.width * 0.7f);
 					_spacer.AddChild(_text);
 
 					FSprite sprite = new FSprite("Gift");
@@ -69,7 +69,7 @@ public class ButtonExtra : FButtonScale
 					_spacer.spacing = Defines.GUI_SPACING * 0.5f;
 
 					_text = new FLabel("Font", TextManager.GetInstance().GetText("EARN"));
-					Effects.ScaleToFitWidth(_text, (float)this._sprite.width * 0.7f);
+					Effects.ScaleToFitWidth(_text, this._sprite.width * 0.7f);
 					_spacer.AddChild(_text);
 
 					FSprite sprite = new FSprite("Watch");

@@ -151,7 +151,7 @@ public class DialogUnlock : Dialog {
 				// Keeps the upcoming share from resetting the session stats.
 				Stats.instance.skipNextSessionReset = true;
 				string text = string.Format(TextManager.GetInstance().GetText("SHARE_TEXT_UNLOCK"), Stats.instance.scoreLast.ToString("#,##0"));
-				SocialManager.instance.Share(text, "swing.png", SocialManagerMode.Make_New_Screenshot);
+				SocialManager.instance.Share(text, PageGame.screenshotName, SocialManagerMode.Make_New_Screenshot);
 			}
 		};
 

@@ -77,7 +77,7 @@ public class DialogUnlockUpsell : Dialog {
 		
 	private void HandleButtonRelease(FButton button) {
 		Hide(DialogAnimations.GrowShrinkAlpha);
-		_lastPressedButtonData = (string)button.data;
+		_lastPressedButtonData = button.data;
 			
 		// Only close is unhooked here; the unlock handler is removed when the dialog leaves the
 		// stage.

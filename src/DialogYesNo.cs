@@ -67,7 +67,7 @@ public class DialogYesNo : Dialog {
     /// </summary>
     private void HandleButtonRelease(FButton button) {
         Hide(DialogAnimations.GrowShrinkAlpha);
-        _lastPressedButtonData = (string)button.data;
+        _lastPressedButtonData = button.data;
     
         if(_buttonYes != null) {
             _buttonYes.SignalRelease -= HandleButtonRelease;

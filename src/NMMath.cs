@@ -22,7 +22,7 @@ public class NMMath
 	public static float noiseAbs(int x)
 	{
 		x = (x << 13) ^ x;
-		return (float)Math.Abs((float)(1.0 - ( (x * (x * x * 15731 + 789221) + 1376312589) & 0x7fffffff) / 1073741824.0f));
+		return Math.Abs((float)(1.0 - ( (x * (x * x * 15731 + 789221) + 1376312589) & 0x7fffffff) / 1073741824.0f));
 	}
 	
 	public static float Lerp(float a, float b, float t)
@@ -477,31 +477,31 @@ public class NMMath
     public static float EaseInBack(float x)
 	{
 		// 1.70158 sets how far the curve overshoots past its end value.
-		float uv = 1.70158f;
-        return (x) * x * ((uv + 1) * x - uv);
+		float overshoot = 1.70158f;
+        return (x) * x * ((overshoot + 1) * x - overshoot);
     }
 
     public static float EaseOutBack(float x)
 	{
-		float uv = 1.70158f;
+		float overshoot = 1.70158f;
         float t = (x - 1);
-        return (t) * t * ((uv + 1) * t + uv) + 1;
+        return (t) * t * ((overshoot + 1) * t + overshoot) + 1;
     }
 
     public static float EaseInOutBack(float x)
 	{
-		float uv = 1.70158f;
+		float overshoot = 1.70158f;
         float t = (x * 2);
         if ((t) < 1)
 		{
             // The overshoot is scaled by 1.525 so that each half of the in-out curve keeps a
             // similar overshoot.
-            return 0.5f * (t * t * (((uv * 1.525f) + 1) * t - (uv * 1.525f)));
+            return 0.5f * (t * t * (((overshoot * 1.525f) + 1) * t - (overshoot * 1.525f)));
         }
         else
 		{
             t -= 2;
-            return 0.5f * ((t) * t * (((uv * 1.525f) + 1) * t + (uv * 1.525f))) + 1;
+            return 0.5f * ((t) * t * (((overshoot * 1.525f) + 1) * t + (overshoot * 1.525f))) + 1;
         }
     }
 

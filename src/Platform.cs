@@ -60,7 +60,7 @@ public class Platform : FContainer
 		_column.anchorY = 1;
 		// Stretches the column to the full game height so it reaches the bottom of the screen from
 		// any platform height.
-		_column.scaleY = Defines.GAME_HEIGHT*1.0f / _column.height;
+		_column.scaleY = Defines.GAME_HEIGHT / _column.height;
 		AddChild(_column);
 
 		_leftInset = new FSprite("Platform");
@@ -149,7 +149,7 @@ public class Platform : FContainer
 		}
 		else
 		{
-			_sweetSpotIdx = Mathf.FloorToInt(width / 2);
+			_sweetSpotIdx = width / 2;
 		}
 
 		_isEven = width % 2 == 0;
@@ -436,7 +436,7 @@ public class Platform : FContainer
 			_blinkSweetSpotProgress += time * 3;
 			// Over a third of a second the colour completes three full blink cycles, then the spot
 			// fades out.
-			_sweetSpot.color = Color.Lerp(_sweetSpotColorNormal, _sweetSpotColorBlink, 0.5f + Mathf.Sin (_blinkSweetSpotProgress*3.1415926535f*6)*0.5f);
+			_sweetSpot.color = Color.Lerp(_sweetSpotColorNormal, _sweetSpotColorBlink, 0.5f + Mathf.Sin (_blinkSweetSpotProgress*Mathf.PI*6)*0.5f);
 			if (_blinkSweetSpotProgress >= 1)
 			{
 				_sweetSpot.color = _sweetSpotColorNormal;

@@ -298,7 +298,7 @@ public class Stats
 		{
 			// Returns 0 before any game. Once the window is full the index stays at 12, so this
 			// reads slot 11, the newest.
-			return recentScoreIdx > 0 ? (int)(recentScores[recentScoreIdx - 1]) : 0;
+			return recentScoreIdx > 0 ? recentScores[recentScoreIdx - 1] : 0;
 		}
 	}
 
